@@ -1,0 +1,7 @@
+using UnityEngine;
+using SGCore;
+
+public class SC_GlobalVars
+{
+    public static SGDevice sceneLoadDevice;
+}
