@@ -480,7 +480,7 @@ public class SC_MainLogic : MonoBehaviour
         else
         {
             SC_ConnTroubleshoot.GeneralTroubleCode troubleCode = SC_ConnTroubleshoot.TroubleshootGeneral();
-            if(troubleCode == SC_ConnTroubleshoot.GeneralTroubleCode.None)
+            if(troubleCode == SC_ConnTroubleshoot.GeneralTroubleCode.NoErrors)
             {
                 warningPopup.Showing = false;
             }

@@ -46,11 +46,11 @@ public class SC_HG_Calibration : MonoBehaviour {
             {
                 if (SC_IniVars.UseExtendedCalibration)
                 {
-                    SC_SceneControl.GoToScene(SC_SceneControl.SCScene.CalibrationExtended);
+                    SC_SceneControl.GoToScene(SC_SceneControl.SCScene.HG_ExtendedCalibration);
                 }
                 else
                 {
-                    SC_SceneControl.GoToScene(SC_SceneControl.SCScene.Calibration);
+                    SC_SceneControl.GoToScene(SC_SceneControl.SCScene.HG_Calibration);
                 }
             }
             else

@@ -1,3 +1,4 @@
+using SG;
 using SGCore;
 using SGCore.Calibration;
 using SGCore.Kinematics;
@@ -41,6 +42,43 @@ public partial class SC_ZenroZaCal : MonoBehaviour
     /// <summary> Check if the hand is linked. </summary>
     protected void CheckLinkGlove(SG_TrackedHand hand, ref SingleGloveCalibration calibrator)
     {
+        if (hand == null || calibrator != null)
+            return; //no hand to link, or already linked.
+
+        bool rightHanded = (hand == rightHand);
+        ZenroZa[] gloves = DeviceList.GetDevices<ZenroZa>();
+        for (int i = 0; i < gloves.Length; ++i)
+        {
+            if (gloves[i].IsConnected() && gloves[i].IsRight() == rightHanded)
+            {
+                calibrator = new SingleGloveCalibration(gloves[i]);
+                SetHandModel(hand, true);
+                Debug.Log("Linked " + gloves[i].GetDeviceID() + " to the " + (rightHanded ? "right" : "left") + " hand.");
+                return;
+            }
+        }
+    }
+
+    /// <summary> Once every linked glove has all its poses, apply them to the gloves and end the calibration. </summary>
+    protected void FinishCalibration()
+    {
+        if ((leftCalibration != null && !leftCalibration.CalibrationFinished()) || (rightCalibration != null && !rightCalibration.CalibrationFinished()))
+            return; //wait for the other hand.
+
+        bool applied = ApplyCalibration(leftCalibration, leftHandInstr) & ApplyCalibration(rightCalibration, rightHandInstr);
+        instructionText.text = applied ? "Calibration complete!" : "Could not apply the calibration. Please try again.";
+        calibrationStage = CalStage.Done;
+    }
+
+    /// <summary> Apply the poses a glove has collected to that glove. </summary>
+    protected bool ApplyCalibration(SingleGloveCalibration calibrator, Text handInstr)
+    {
+        if (calibrator == null)
+            return true;
+        bool applied = calibrator.zenroZa.ApplyCalibration(calibrator.GetPoses());
+        handInstr.text = applied ? "Calibrated!" : "Calibration failed.";
+        Debug.Log((applied ? "Applied calibration to " : "Could not apply calibration to ") + calibrator.zenroZa.GetDeviceID());
+        return applied;
     }
 
     void Start()

@@ -47,7 +47,7 @@ public class Nova2_FirmwareBinaries : MonoBehaviour
                 SC_FWEntry firmwareInfo;
                 if (GetFirmwareInfo(forDevice.GetHardwareVersion(), forDevice.FirmwareString(), out firmwareInfo))
                 {
-                    uint[] version = firmwareInfo.GetFirmwareVersions();
+                    int[] version = firmwareInfo.GetFirmwareVersions();
                     if(version[0] == 2)
                     {
                         Debug.LogError("Detected Nova 2 BTS to BLE Update. Some Special precautions need to be done...");

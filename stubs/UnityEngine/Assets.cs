@@ -1,0 +1,180 @@
+// Stand-in for the Unity engine: assets (Sprite, TextAsset, Material), renderers, Resources.Load, JsonUtility and the Inspector attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    public abstract class PropertyAttribute : Attribute { }
+
+    public sealed class HeaderAttribute : PropertyAttribute
+    {
+        public readonly string header;
+        public HeaderAttribute(string header) { this.header = header; }
+    }
+
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public readonly float min, max;
+        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+    }
+
+    /// <summary> AddComponent adds the required components first. </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type m_Type0;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+    }
+
+    /// <summary> A placeholder image: it has a name and nothing to draw. </summary>
+    public class Sprite : Object
+    {
+        public Sprite(string name) { this.name = name; }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
+        public override string ToString() { return text; }
+    }
+
+    public class Material : Object
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Renderer : Component
+    {
+        Material m_Material;
+        public Material material
+        {
+            get { return m_Material ?? (m_Material = new Material { name = name + " (Instance)" }); }
+            set { m_Material = value; }
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public sealed class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+    }
+
+    /// <summary> Loads placeholder assets from &lt;dataPath&gt;/Resources/&lt;path&gt;.&lt;extension&gt;; null when missing. </summary>
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        static readonly string[] s_Images = { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".bmp", ".gif" };
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string dir = Path.Combine(Engine.DataPath, "Resources", Path.GetDirectoryName(path) ?? ""), stem = Path.GetFileName(path);
+            if (!Directory.Exists(dir)) return null;
+            foreach (string file in Directory.GetFiles(dir, stem + ".*"))
+            {
+                if (Path.GetFileNameWithoutExtension(file) != stem || file.EndsWith(".meta")) continue;
+                if (!s_Loaded.TryGetValue(file, out Object asset))
+                {
+                    bool image = Array.IndexOf(s_Images, Path.GetExtension(file).ToLowerInvariant()) >= 0;
+                    asset = image ? new Sprite(stem) : new TextAsset(File.ReadAllText(file)) { name = stem };
+                    s_Loaded[file] = asset;
+                }
+                if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
+            }
+            return null;
+        }
+    }
+
+    /// <summary> Unity's JSON rules: public and [SerializeField] fields of [Serializable] types, keys matched by exact name, no properties, no dictionaries, enums as numbers. </summary>
+    public static class JsonUtility
+    {
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            StringWriter sw = new StringWriter();
+            using (JsonTextWriter writer = new JsonTextWriter(sw) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+                Write(obj, obj.GetType(), 0).WriteTo(writer);
+            return sw.ToString();
+        }
+
+        static JToken Write(object value, Type type, int depth)
+        {
+            if (type == typeof(string)) return new JValue((string)value ?? "");
+            if (type.IsEnum) return new JValue(Convert.ToInt64(value));
+            if (type.IsPrimitive) return new JValue(value);
+            Type item = Serialization.ElementType(type);
+            JArray array = new JArray();
+            if (item != null)
+            {
+                if (value != null) foreach (object v in (IList)value) array.Add(Write(v, item, depth));
+                return array;
+            }
+            JObject json = new JObject();
+            if (value == null && depth < 10) value = Activator.CreateInstance(type, true);
+            if (value != null)
+                foreach (FieldInfo f in Serialization.Fields(type))
+                    if (!typeof(Object).IsAssignableFrom(Serialization.ElementType(f.FieldType) ?? f.FieldType))
+                        json.Add(f.Name, Write(f.GetValue(value), f.FieldType, depth + 1));
+            return json;
+        }
+
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            object obj = Activator.CreateInstance(type, true);
+            FromJsonOverwrite(json, obj);
+            return obj;
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            JToken token;
+            try { token = JToken.Parse(json); }
+            catch (JsonException) { throw new ArgumentException("JSON parse error: Invalid value."); }
+            if (!(token is JObject)) throw new ArgumentException("JSON must represent an object type.");
+            Read(token, objectToOverwrite.GetType(), objectToOverwrite);
+        }
+
+        static object Read(JToken token, Type type, object existing)
+        {
+            if (type.IsEnum) return Enum.ToObject(type, token.Value<long>());
+            if (type.IsPrimitive || type == typeof(string)) return token.ToObject(type);
+            Type item = Serialization.ElementType(type);
+            if (item != null)
+            {
+                if (!(token is JArray array)) return existing;
+                IList list = type.IsArray ? Array.CreateInstance(item, array.Count) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < array.Count; i++)
+                {
+                    object v = Read(array[i], item, null);
+                    if (type.IsArray) list[i] = v; else list.Add(v);
+                }
+                return list;
+            }
+            if (!(token is JObject json) || typeof(Object).IsAssignableFrom(type)) return existing;
+            object obj = existing ?? Activator.CreateInstance(type, true);
+            foreach (FieldInfo f in Serialization.Fields(type))
+            {
+                JProperty p = json.Property(f.Name, StringComparison.Ordinal);
+                if (p != null && p.Value.Type != JTokenType.Null) f.SetValue(obj, Read(p.Value, f.FieldType, f.GetValue(obj)));
+            }
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,126 @@
+// Runs a program of the build as a user does: the host in a scene, typed commands on its input, what it prints on its output.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+public sealed class Player : IDisposable
+{
+    /// <summary> HOME and XDG_CONFIG_HOME of this run, so each run has its own ZenroZa folder. </summary>
+    public readonly string Home = Path.Combine(Path.GetTempPath(), "sc-test-" + Guid.NewGuid().ToString("N"));
+    public string ZenroZa => Path.Combine(Home, ".config", "ZenroZa");
+    public string DevicesFile => Path.Combine(Home, "devices.json");
+    /// <summary> Extra environment of the run. </summary>
+    public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
+
+    Process process;
+    readonly StringBuilder output = new StringBuilder();
+    int mark;
+
+    public Player(string devicesJson = null)
+    {
+        Directory.CreateDirectory(Path.Combine(Home, ".config"));
+        if (devicesJson != null) Devices(devicesJson);
+    }
+
+    /// <summary> Writes the devices file: the hardware as the run sees it, now. </summary>
+    public void Devices(string json)
+    {
+        string tmp = DevicesFile + ".tmp";
+        File.WriteAllText(tmp, json);
+        File.Move(tmp, DevicesFile, true);
+        File.SetLastWriteTimeUtc(DevicesFile, DateTime.UtcNow);
+    }
+
+    /// <summary> The stdout so far. </summary>
+    public string Output { get { lock (output) return output.ToString(); } }
+
+    /// <summary> Starts the host in SCENE, from the program folder PROGRAM (default: beside the tests). </summary>
+    public Player Start(string scene = "SenseCom_Base", string program = null, params string[] args)
+    {
+        program ??= AppContext.BaseDirectory;
+        ProcessStartInfo info = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            UseShellExecute = false, WorkingDirectory = Home,
+        };
+        info.ArgumentList.Add(Path.Combine(program, "SenseComHost.dll"));
+        info.ArgumentList.Add("--scene");
+        info.ArgumentList.Add(scene);
+        foreach (string a in args) info.ArgumentList.Add(a);
+        info.Environment["HOME"] = Home;
+        info.Environment["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
+        info.Environment["SGCORE_DEVICES"] = DevicesFile;
+        info.Environment["TMPDIR"] = Path.Combine(Home, "tmp");
+        info.Environment["PATH"] = program + ":" + Environment.GetEnvironmentVariable("PATH");
+        Directory.CreateDirectory(Path.Combine(Home, "tmp"));
+        foreach (var e in Env) info.Environment[e.Key] = e.Value;
+        process = Process.Start(info);
+        process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+        process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        return this;
+    }
+
+    /// <summary> Types a command; what it prints is looked for from here on. </summary>
+    public Player Send(string command)
+    {
+        lock (output) mark = output.Length;
+        process.StandardInput.WriteLine(command);
+        process.StandardInput.Flush();
+        return this;
+    }
+
+    /// <summary> Waits until the output since the last command holds TEXT; returns that output. </summary>
+    public string WaitFor(string text, double seconds = 15)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            string since;
+            lock (output) since = output.ToString(mark, output.Length - mark);
+            if (since.Contains(text)) return since;
+            if (process.HasExited) break;
+            Thread.Sleep(50);
+        }
+        Assert.Fail("Waited for '" + text + "'; the program printed:\n" + Output);
+        return null;
+    }
+
+    /// <summary> The screen as the show command prints it: the window size and the active objects. </summary>
+    public string Show()
+    {
+        Send("show");
+        string since = WaitFor("window ");
+        int start = since.IndexOf("window ");
+        Stopwatch clock = Stopwatch.StartNew();
+        while (since.IndexOf("\n\n", start) < 0 && clock.Elapsed.TotalSeconds < 5)
+        {
+            Thread.Sleep(20);
+            lock (output) since = output.ToString(mark, output.Length - mark);
+        }
+        int end = since.IndexOf("\n\n", start);
+        return end < 0 ? since.Substring(start) : since.Substring(start, end - start + 1);
+    }
+
+    /// <summary> Closes the input, as closing the window does, and waits for the program to end. </summary>
+    public string Quit(double seconds = 15)
+    {
+        lock (output) mark = output.Length;
+        process.StandardInput.Close();
+        Assert.True(process.WaitForExit((int)(seconds * 1000)), "The program did not quit:\n" + Output);
+        process.WaitForExit();
+        return Output;
+    }
+
+    public void Dispose()
+    {
+        if (process != null && !process.HasExited) process.Kill(true);
+        process?.Dispose();
+        try { Directory.Delete(Home, true); } catch (IOException) { }
+    }
+}
