@@ -182,8 +182,13 @@ namespace SGCore
         /// <summary> Deletes the calibration profiles (OnDiskCalibration) of both hands. </summary>
         public static void ClearProfilesOnDisk()
         {
-            File.Delete(OnDiskCalibration.ProfilePath(false));
-            File.Delete(OnDiskCalibration.ProfilePath(true));
+            foreach (string path in new[] { OnDiskCalibration.ProfilePath(false), OnDiskCalibration.ProfilePath(true) })
+            {
+                if (File.Exists(path))
+                {
+                    File.Delete(path);
+                }
+            }
         }
     }
 }
