@@ -65,7 +65,7 @@ public static class Commands
 
     static string Tree(Transform t, int depth)
     {
-        if (!t.gameObject.activeInHierarchy) return "";
+        if (!t.gameObject.activeInHierarchy || !InWindow(t)) return "";
         StringBuilder children = new StringBuilder();
         foreach (Transform child in t) children.Append(Tree(child, depth + 1));
         string shows = Shows(t.gameObject);
@@ -99,12 +99,21 @@ public static class Commands
         return string.Join(", ", parts);
     }
 
+    /// <summary> False for an object wholly outside the window (centred on the origin), as a panel slid out of view. </summary>
+    static bool InWindow(Transform t)
+    {
+        if (!(t is RectTransform r)) return true;
+        Vector3 at = r.position, scale = r.lossyScale;
+        float w = r.sizeDelta.x * scale.x, h = r.sizeDelta.y * scale.y, left = at.x - r.pivot.x * w, bottom = at.y - r.pivot.y * h;
+        return left < Screen.width / 2f && left + w > -Screen.width / 2f && bottom < Screen.height / 2f && bottom + h > -Screen.height / 2f;
+    }
+
     static string Quote(string s) { return "\"" + s.Replace("\r", "").Replace("\n", "\\n") + "\""; }
     static string Number(float f) { return f.ToString("0.###", CultureInfo.InvariantCulture); }
 
     // ---- finding objects
 
-    /// <summary> The first active object, in tree order, whose path ends with NAME ("a/b/c" or just "c"). </summary>
+    /// <summary> The first active object in the window, in tree order, whose path ends with NAME ("a/b/c" or just "c"). </summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
@@ -119,7 +128,7 @@ public static class Commands
 
     static GameObject Find(Transform t, string[] path)
     {
-        if (!t.gameObject.activeInHierarchy) return null;
+        if (!t.gameObject.activeInHierarchy || !InWindow(t)) return null;
         Transform up = t;
         for (int i = path.Length - 1; i >= 0 && up != null && up.name == path[i]; i--, up = up.parent)
             if (i == 0) return t.gameObject;

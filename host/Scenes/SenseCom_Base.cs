@@ -38,7 +38,7 @@ public static partial class Scenes
         SG_Util.SetButtonText(close, "Close");
         close.onClick.AddListener(() => main.detailWindow.gameObject.SetActive(false));
 
-        // the main menu sliding in from the left, with the settings panel beside it
+        // the main menu and the settings page, sliding in from the window's left edge
         SC_MainMenu menu = SceneKit.Make<SC_MainMenu>(fields: p => p == "settingsPanel/mainLogic" ? main : null);
         RectTransform menuPanel = (RectTransform)menu.mainMenuExp.transform;
         menuPanel.sizeDelta = new Vector2(200, 250);
@@ -51,6 +51,7 @@ public static partial class Scenes
         SG_Util.SetButtonText(menu.blePairButton, "Pair BLE gloves");
         Bubble(menu.transform);
         SC_SettingsMenu settings = menu.settingsPanel;
+        ((RectTransform)settings.transform).sizeDelta = new Vector2(SC_MainLogic.defaultWidth, SC_MainLogic.defaultHeight);
         SG_Util.SetButtonText(settings.closeSettingsBtn, "Close");
         settings.swUpdateText.text = "Version";
         settings.swBranchText.text = "Branch";
