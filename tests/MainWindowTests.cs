@@ -115,7 +115,7 @@ public class MainWindowTests
         p.Devices(Devices(Nova2R.Replace("'battery':0.91,'charging':true,'packetsPerSecond':100", "'battery':0.5,'packetsPerSecond':80")));
         Assert.Contains("Connected\\nBluetoothLE (NOVA-2-R-0001)\\n51%\\n80 p/sec", Screen(p, 1.2));
         p.Devices(Devices(Nova2R.Replace("'paired'", "'connected':false,'paired'")));
-        Assert.Contains("\\n\\nDisconnected\\nN\\\\A\\nN\\\\A\\nN\\\\A\\nN\\\\A\"", Screen(p, 1.2));
+        Assert.Contains("\\n\\nDisconnected\\nN\\A\\nN\\A\\nN\\A\\nN\\A\"", Screen(p, 1.2));
         p.Send("click closeBtn");
         Assert.DoesNotContain("detailWindow", p.Show());
         p.Quit();
@@ -175,6 +175,7 @@ public class MainWindowTests
         string ini = File.ReadAllText(Path.Combine(p.ZenroZa, "Cache", "SenseComVars.ini"));
         Assert.Contains("\"autoCalibrateNova\": true,\n  \"extendedCalibration\": false,\n  \"serialEnabled\": false,\n  \"useFirmwareBeta\": true", ini.Replace("\r", ""));
 
+        p.Devices(Devices()); // no Nova to calibrate right away
         Start(p).WaitFor("[SGConnect] serial connections disabled");
         p.Send("click menuButton");
         p.Send("wait 0.4");
