@@ -116,7 +116,7 @@ public partial class SC_ZenroZaCal : MonoBehaviour
                     rightHandInstr.text = rightCalibration.GetStatus();
                 }
 
-                if (rightCalibration.CalibrationFinished())
+                if (rightCalibration == null || rightCalibration.CalibrationFinished())
                 {
                     FinishCalibration();
                 }
