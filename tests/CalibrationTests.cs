@@ -76,7 +76,8 @@ public class CalibrationTests
         Directory.CreateDirectory(Path.Combine(p.ZenroZa, "Cache"));
         File.WriteAllText(Path.Combine(p.ZenroZa, "Cache", "SenseComVars.ini"), "{\"autoCalibrateNova\": true, \"extendedCalibration\": false}");
         p.Start();
-        p.Send("wait 1");
+        p.WaitFor("Initialized communications");
+        p.Show(); // the main window has started without a Nova
         p.Devices(Devices(Nova));
         p.WaitFor("[Device NOVA-L-0001] reset calibration");
         p.Send("scene");
