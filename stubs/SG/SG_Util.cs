@@ -33,7 +33,7 @@ namespace SG.Util
             {
                 return;
             }
-            Text txt = button.GetComponentInChildren<Text>();
+            Text txt = button.GetComponentInChildren<Text>(true); // callers label buttons of hidden troubleshooter steps
             if (txt != null)
             {
                 txt.text = text;
