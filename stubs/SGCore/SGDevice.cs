@@ -363,7 +363,9 @@ namespace SGCore
                 else if (port != null && Sim.serialEnabled)
                 {
                     int lost = !connected && d.everConnected && d.connection == SGDevice.ConnectionType.BT ? 13 : 0;
-                    states.Add(new ConnectionStatus(d.port, d.connection, connected, connected ? 1 : 0, lost, d.idle ? 11 : connected ? 6 : 4, type));
+                    // a paired Bluetooth device that is off and never connected keeps the library trying it (121)
+                    int code = connected ? 1 : d.connection == SGDevice.ConnectionType.BT && !d.everConnected && !d.idle ? 121 : 0;
+                    states.Add(new ConnectionStatus(d.port, d.connection, connected, code, lost, d.idle ? 11 : connected ? 6 : 4, type));
                 }
             }
             foreach (string name in Sim.registered)
