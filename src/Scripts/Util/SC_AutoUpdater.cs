@@ -353,7 +353,7 @@ public class SC_AutoUpdater : MonoBehaviour
         yield return null;
 
         // first, check which is the most recent one available.
-        var gitApiUrl = "https://api.github.com/repos/Gartatix/SenseCom/releases/latest";
+        var gitApiUrl = SC_VersionInfo.apiRoot + "repos/Gartatix/SenseCom/releases/latest";
         UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
 
         // Set a User-Agent to avoid getting rejected by GitHub
@@ -406,7 +406,7 @@ public class SC_AutoUpdater : MonoBehaviour
         if (!releaseTag.StartsWith('v')) releaseTag = 'v' + releaseTag; // releases are done like v2.1.5
 
 
-        var gitApiUrl = "https://api.github.com/repos/Gartatix/SenseCom/releases/tags/" + releaseTag;
+        var gitApiUrl = SC_VersionInfo.apiRoot + "repos/Gartatix/SenseCom/releases/tags/" + releaseTag;
         UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
         // Set a User-Agent to avoid getting rejected by GitHub
         request.SetRequestHeader("User-Agent", "UnityApp");
@@ -581,7 +581,7 @@ public class SC_AutoUpdater : MonoBehaviour
         Log("Updating SenseCom " + (localSenseComVersion.Length > 0 ? "version " + localSenseComVersion + " " : "") + " to latest " + updateFromBranch + " version");
         yield return null;
 
-        string url = "https://github.com/Gartatix/SenseCom/archive/refs/heads/" + updateFromBranch + ".zip";
+        string url = SC_VersionInfo.archiveRoot + "Gartatix/SenseCom/archive/refs/heads/" + updateFromBranch + ".zip";
         yield return DownloadAndOverride(url, updateFromBranch, oldDirectory);
         // error occured in the extraction proces 
 

@@ -61,6 +61,12 @@ public class SC_VersionInfo : MonoBehaviour
     /// <summary> The amount of official releases to retrieve online. </summary>
     public const int latestXReleases = 5;
 
+    /// <summary> Where releases are hosted: GitHub's API, raw files and archives, or one release server for all three (SENSECOM_RELEASE_SERVER). </summary>
+    static readonly string releaseServer = Environment.GetEnvironmentVariable("SENSECOM_RELEASE_SERVER")?.TrimEnd('/');
+    public static readonly string apiRoot = string.IsNullOrEmpty(releaseServer) ? "https://api.github.com/" : releaseServer + "/api/";
+    public static readonly string rawRoot = string.IsNullOrEmpty(releaseServer) ? "https://raw.githubusercontent.com/" : releaseServer + "/raw/";
+    public static readonly string archiveRoot = string.IsNullOrEmpty(releaseServer) ? "https://github.com/" : releaseServer + "/";
+
     /// <summary>
     /// Determines the update operation of SenseCom, based on the selected branch.
     /// </summary>
@@ -198,7 +204,7 @@ public class SC_VersionInfo : MonoBehaviour
         OfficialVersionsDownloaded = false;
         // We'll retrieve the latest releases, in case some releases are without the update function
 
-        string url = string.Format("https://api.github.com/repos/Gartatix/SenseCom/releases?per_page={0}", latestXReleases);
+        string url = string.Format(apiRoot + "repos/Gartatix/SenseCom/releases?per_page={0}", latestXReleases);
         UnityWebRequest req = UnityWebRequest.Get(url);
 
         // Critical: GitHub API requires a User-Agent header
@@ -276,7 +282,7 @@ public class SC_VersionInfo : MonoBehaviour
     {
         BranchesDownloaded = false;
 
-        string url = "https://api.github.com/repos/Gartatix/SenseCom/branches";
+        string url = apiRoot + "repos/Gartatix/SenseCom/branches";
         using (var req = UnityWebRequest.Get(url))
         {
             // Critical: GitHub API requires a User-Agent header
@@ -344,7 +350,7 @@ public class SC_VersionInfo : MonoBehaviour
 
                 for (int i = 1; i < availableBranches.Length; i++)
                 {
-                    string url = "https://raw.githubusercontent.com/Gartatix/SenseCom/" + availableBranches[i] + "/Win/SenseCom_Win_Latest/versionInfo.txt";
+                    string url = rawRoot + "Gartatix/SenseCom/" + availableBranches[i] + "/Win/SenseCom_Win_Latest/versionInfo.txt";
                     using (var req = UnityWebRequest.Get(url))
                     {
                         // Critical: GitHub API requires a User-Agent header
