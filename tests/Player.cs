@@ -15,10 +15,13 @@ public sealed class Player : IDisposable
     public string DevicesFile => Path.Combine(Home, "devices.json");
     /// <summary> Extra environment of the run. </summary>
     public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
+    /// <summary> The working directory of the run (default Home), e.g. an install folder, as a player started from its shortcut has it. </summary>
+    public string WorkDir;
 
     Process process;
     readonly StringBuilder output = new StringBuilder();
     int mark;
+    volatile bool ended;
 
     public Player(string devicesJson = null)
     {
@@ -45,7 +48,7 @@ public sealed class Player : IDisposable
         ProcessStartInfo info = new ProcessStartInfo("dotnet")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-            UseShellExecute = false, WorkingDirectory = Home,
+            UseShellExecute = false, WorkingDirectory = WorkDir ?? Home,
         };
         info.ArgumentList.Add(Path.Combine(program, "SenseComHost.dll"));
         info.ArgumentList.Add("--scene");
@@ -59,7 +62,7 @@ public sealed class Player : IDisposable
         Directory.CreateDirectory(Path.Combine(Home, "tmp"));
         foreach (var e in Env) info.Environment[e.Key] = e.Value;
         process = Process.Start(info);
-        process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+        process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); else ended = true; };
         process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
@@ -81,10 +84,11 @@ public sealed class Player : IDisposable
         Stopwatch clock = Stopwatch.StartNew();
         while (clock.Elapsed.TotalSeconds < seconds)
         {
+            bool done = ended; // the program, and any program it started, closed the output
             string since;
             lock (output) since = output.ToString(mark, output.Length - mark);
             if (since.Contains(text)) return since;
-            if (process.HasExited) break;
+            if (done) break;
             Thread.Sleep(50);
         }
         Assert.Fail("Waited for '" + text + "'; the program printed:\n" + Output);
