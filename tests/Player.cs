@@ -61,6 +61,7 @@ public sealed class Player : IDisposable
         info.Environment["PATH"] = program + ":" + Environment.GetEnvironmentVariable("PATH");
         Directory.CreateDirectory(Path.Combine(Home, "tmp"));
         foreach (var e in Env) info.Environment[e.Key] = e.Value;
+        ended = false;
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); else ended = true; };
         process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };

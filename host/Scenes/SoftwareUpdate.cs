@@ -1,5 +1,6 @@
 // The scene SoftwareUpdate: SC_SoftwareInstallation, the latest release in a scroll view, install it or a chosen release through the updater.
 using System.Collections.Generic;
+using SG.Util;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,5 +20,9 @@ public static partial class Scenes
             ["closeSpecificBtn"] = SceneKit.Child<Button>(group, "closeSpecificBtn"),
         };
         SceneKit.Fill(root.gameObject.AddComponent<SC_SoftwareInstallation>(), f => given.GetValueOrDefault(f));
+        foreach (var (button, text) in new[] { ("backBtn", "Back"), ("installBtn", "Install"), ("specificBtn", "Other version"),
+            ("specificInstallGroup/installSpecificBtn", "Install"), ("specificInstallGroup/closeSpecificBtn", "Close") })
+            SG_Util.SetButtonText(root.Find(button).GetComponent<Button>(), text);
+        SceneKit.Child<Text>(root.Find("installOverLay"), "Text").text = "Starting the updater...";
     }
 }
