@@ -176,7 +176,7 @@ public class SC_BlePairingLogic : MonoBehaviour
 		foreach (SC_BlePairedDeviceItem item in pairedItems)
 		{
 			int connIndex = StatusIndex(connStates, item.DeviceInf);
-			item.ConnectionText = GetConnectionText((ENovaBleState)connStates[connIndex].LastTestState);
+			item.ConnectionText = connIndex > -1 ? GetConnectionText((ENovaBleState)connStates[connIndex].LastTestState) : "";
 		}
 	}
 
