@@ -33,8 +33,8 @@ public class BlePairingTests
         using Player p = new Player(Devices(Nearby("NOVA-2-L-0002", "Nova 2 Glove L-0002")));
         p.Start("SenseCom_Base");
         ShowUntil(p, "goPairButton");
-        p.Send("click goPairButton").WaitFor("scene BLEPairing");
-        ShowUntil(p, "Text \"Nova 2 Glove L-0002\"");
+        p.Send("click goPairButton");
+        ShowUntil(p, "textElement: Text \"Nova 2 Glove L-0002\"");
 
         p.Send("click itemButton");
         Assert.Contains("Are you sure you want to pair with Nova 2 Glove L-0002?", p.Show());
@@ -49,13 +49,14 @@ public class BlePairingTests
         Assert.Contains("\"Localname\": \"Nova 2 Glove L-0002\"", file);
         Assert.Contains("\"ConnectionType\": \"BLE\"", file);
 
-        p.Send("click backBtn").WaitFor("scene SenseCom_Base");
-        ShowUntil(p, "NOVA-2-L-0002");
+        p.Send("click backBtn");
+        ShowUntil(p, "deviceText: Text \"NOVA-2-L-0002\"");
         p.Quit();
 
         p.Start("SenseCom_Base").WaitFor("[SGConnect] registered BLE glove Nova 2 Glove L-0002");
-        ShowUntil(p, "NOVA-2-L-0002");
-        p.Send("click blePairButton").WaitFor("scene BLEPairing");
+        ShowUntil(p, "deviceText: Text \"NOVA-2-L-0002\"");
+        p.Send("click blePairButton");
+        ShowUntil(p, "ConnectionTextElement: Text \"Connected\"");
         p.Send("click UnpairButton");
         Assert.Contains("Are you sure you want to un-pair Nova 2 Glove L-0002?", p.Show());
         p.Send("click confirmButtonElement").WaitFor("[SGConnect] unregistered BLE glove Nova 2 Glove L-0002");
