@@ -77,7 +77,7 @@ public static class SceneKit
             if (answer == Skip) continue;
             if (item == null)
             {
-                f.SetValue(owner, answer == null || answer is Type ? Create(answer as Type ?? type, f.Name, owner, ask, path + f.Name, chain) : Convert(answer, type));
+                f.SetValue(owner, Convert(answer == null || answer is Type ? Create(answer as Type ?? type, f.Name, owner, ask, path + f.Name, chain) : answer, type));
                 continue;
             }
             IList given = answer as IList;
@@ -86,7 +86,7 @@ public static class SceneKit
             for (int i = 0; i < n; i++)
             {
                 string name = f.Name + "[" + i + "]";
-                items.SetValue(given != null ? Convert(given[i], item) : Create(answer as Type ?? item, name, owner, ask, path + name, chain), i);
+                items.SetValue(Convert(given != null ? given[i] : Create(answer as Type ?? item, name, owner, ask, path + name, chain), item), i);
             }
             f.SetValue(owner, type.IsArray ? items : Activator.CreateInstance(type, items));
         }
