@@ -41,12 +41,13 @@ public static partial class Scenes
         });
         SG_Util.SetButtonText(logic.prevBtn, "Previous");
         SG_Util.SetButtonText(logic.nextBtn, "Next");
+        SG_Util.SetButtonText(SceneKit.Make<SC_BackButton>(null, logic.transform).backBtn, "Back");
     }
 
     /// <summary> A troubleshooter step (or Nova_Troubleshoot page) with its title; its widgets go into one panel, its test assets, shown while it is open. </summary>
     static T TSStep<T>(Transform parent, string title, System.Func<string, object> fields = null) where T : MonoBehaviour
     {
-        T step = SceneKit.Make<T>(typeof(T).Name, parent, f => f == "testAssets" ? SceneKit.Skip : fields?.Invoke(f));
+        T step = SceneKit.Make<T>(typeof(T).Name, parent, f => f == "testAssets" || f == "troubleShooter" ? SceneKit.Skip : fields?.Invoke(f));
         Transform panel = SceneKit.Child<RectTransform>(step.transform, "panel");
         foreach (Transform child in step.transform.Cast<Transform>().ToList()) if (child != panel) child.SetParent(panel, false);
         typeof(T).GetField("testAssets").SetValue(step, new[] { panel.gameObject });
