@@ -17,11 +17,13 @@ public class TroubleshootDK1Tests
     }
 
     [Fact]
-    public void DK1TroubleshooterTestsSensorsVibrationForceFeedbackIMUAndWritesTheReport()
+    public void DK1TroubleshooterFromTheMainWindowTestsSensorsVibrationForceFeedbackIMUAndWritesTheReport()
     {
         using Player p = new Player(DK1);
-        p.Start("DK1_TroubleShoot_v2");
-        p.WaitFor("Found a glove after scanning");
+        p.Start();
+        p.WaitFor("[Device DK1-R-0001] clear haptics");
+        p.Send("rightclick DK1-R-0001/hoverArea");
+        p.Send("click troubleshootBtn").WaitFor("Found ZenroZa_DK1 DK1-R-0001 from troubleshootVars.");
         string screen = p.Show();
         Assert.Contains("titleText: Text \"DK1-R-0001: Sensor Data\"", screen);
         Assert.Contains("sensorTexts[0]: Text \"20.05°\"", screen);
@@ -51,6 +53,8 @@ public class TroubleshootDK1Tests
         Assert.Contains("Troubleshooting DK1-R-0001: ZenroZa_DK1 connected via USB at COM3 running firmware v4.21", report);
         Assert.Contains("Serialized Values:", report);
         Assert.Contains("Log saved as TS-DK1-R-0001-", p.Show());
+        p.Send("click backBtn");
+        p.Send("scene").WaitFor("scene SenseCom_Base");
         p.Quit();
     }
 
