@@ -127,7 +127,7 @@ public class CalibrationTests
         foreach (var pose in poses)
         {
             p.Devices(Devices(DK1("left", pose.fingers), DK1("right", pose.fingers)));
-            p.WaitFor("[Log] Found a pose for " + pose.name);
+            for (int i = 0; i < 300 && p.Output.Split("[Log] Found a pose for " + pose.name + "\n").Length < 3; i++) Thread.Sleep(50); // both hands
         }
         string output = p.WaitFor("[Log] Applied calibration to DK1-r");
         Assert.Contains("[Device DK1-l] calibration applied from 6 poses", output);
