@@ -1,6 +1,5 @@
 // Scene BLEPairing: the paired and nearby BLE glove lists, their item templates, the confirm box and the back button.
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -17,8 +16,6 @@ public static partial class Scenes
             _ => null,
         });
         Label(logic.pairedDeviceTemplate.UnpairButton, "Unpair");
-        logic.confirmBox.ConfirmClicked = new UnityEvent(); // serialized events, as the scene file holds them
-        logic.confirmBox.CanceledClicked = new UnityEvent();
         Label(logic.confirmBox.confirmButtonElement, "Confirm");
         Label(logic.confirmBox.cancelButtonElement, "Cancel");
         Button back = SceneKit.Child<Button>(canvas, "backBtn");

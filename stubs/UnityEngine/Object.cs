@@ -121,6 +121,8 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
+            foreach (System.Reflection.FieldInfo f in Serialization.Fields(type)) // as Unity's serializer, a serialized event is never null
+                if (f.GetValue(c) == null && typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
             m_Components.Add(c);
             if (c is Behaviour b)
             {
