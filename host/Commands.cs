@@ -113,7 +113,7 @@ public static class Commands
 
     // ---- finding objects
 
-    /// <summary> The first active object in the window, in tree order, whose path ends with NAME ("a/b/c" or just "c"). </summary>
+    /// <summary> The first active object, in tree order, whose path ends with NAME ("a/b/c" or just "c"). </summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
@@ -128,7 +128,7 @@ public static class Commands
 
     static GameObject Find(Transform t, string[] path)
     {
-        if (!t.gameObject.activeInHierarchy || !InWindow(t)) return null;
+        if (!t.gameObject.activeInHierarchy) return null;
         Transform up = t;
         for (int i = path.Length - 1; i >= 0 && up != null && up.name == path[i]; i--, up = up.parent)
             if (i == 0) return t.gameObject;

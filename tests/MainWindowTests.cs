@@ -1,6 +1,9 @@
 // Tests of SenseCom's main window (scene SenseCom_Base): start and shutdown, device panels, details, identify, menu and settings, rescan.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 public class MainWindowTests
@@ -14,14 +17,34 @@ public class MainWindowTests
 
     static string Devices(params string[] devices) { return ("{'devices':[" + string.Join(",", devices) + "]}").Replace('\'', '"'); }
 
-    /// <summary> SenseCom on these devices, with the sample firmware repository and no reachable release host. </summary>
+    static readonly string Repo = FindRepo(AppContext.BaseDirectory);
+
+    static string FindRepo(string dir) { return File.Exists(Path.Combine(dir, "SenseCom.slnx")) ? dir : FindRepo(Path.GetDirectoryName(dir)); }
+
+    /// <summary> SenseCom on these devices, with the sample firmware repository and no reachable release host (unless set). </summary>
     static Player Start(Player p)
     {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "SenseCom.slnx"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-        p.Env["SENSECOM_FIRMWARE_REPO"] = "file://" + Path.Combine(root, "stubs", "firmware-repo") + "/";
-        p.Env["SENSECOM_RELEASE_SERVER"] = "http://127.0.0.1:9/";
+        p.Env["SENSECOM_FIRMWARE_REPO"] = "file://" + Path.Combine(Repo, "stubs", "firmware-repo") + "/";
+        p.Env.TryAdd("SENSECOM_RELEASE_SERVER", "http://127.0.0.1:9/");
         return p.Start("SenseCom_Base");
+    }
+
+    static ReleaseServer Server()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return new ReleaseServer(port, Path.Combine(Repo, "stubs", "releases"), Path.Combine(Repo, "build", "SenseCom"));
+    }
+
+    /// <summary> Shows the screen until it holds TEXT, as the release check runs in the background. </summary>
+    static string ShowWhen(Player p, string text)
+    {
+        string screen = p.Show();
+        for (int i = 0; i < 50 && !screen.Contains(text); i++, Thread.Sleep(200)) screen = p.Show();
+        Assert.Contains(text, screen);
+        return screen;
     }
 
     static string Screen(Player p, double wait)
@@ -149,7 +172,9 @@ public class MainWindowTests
     [Fact]
     public void MenuAndSettingsAreSavedAndReadBack()
     {
+        using ReleaseServer server = Server();
         using Player p = new Player(Devices(NovaL, Nova2R.Replace("v2.1.0", "v2.2.0")));
+        p.Env["SENSECOM_RELEASE_SERVER"] = server.Url;
         Start(p);
         Assert.DoesNotContain("settingsButton", Screen(p, 1.5));
         p.Send("click menuButton");
@@ -159,6 +184,8 @@ public class MainWindowTests
         Assert.Contains("toggle_NovaAutoCal\n      slider: Slider 0 [0..1]\n    toggle_SerialConnections\n      slider: Slider 1 [0..1]\n"
             + "    toggle_FirmwareBetaProgram\n      slider: Slider 0 [0..1]\n    toggle_ExtendedCalibration\n      slider: Slider 1 [0..1]", screen);
         Assert.DoesNotContain("FirmwareWarning", screen);
+        ShowWhen(p, "branchDropDown: Dropdown 0 \"Latest Stable\"\n"); // interactable once the branches are in
+        p.Send("set branchDropDown beta");
         p.Send("click toggle_FirmwareBetaProgram");
         Assert.Contains("firmwareImage: Image FirmwareWarning", Screen(p, 1)); // v2.3.0 in the beta repository
         p.Send("click toggle_NovaAutoCal");
@@ -173,15 +200,18 @@ public class MainWindowTests
         Assert.DoesNotContain("settingsButton", Screen(p, 0.4));
         p.Quit();
         string ini = File.ReadAllText(Path.Combine(p.ZenroZa, "Cache", "SenseComVars.ini"));
-        Assert.Contains("\"autoCalibrateNova\": true,\n  \"extendedCalibration\": false,\n  \"serialEnabled\": false,\n  \"useFirmwareBeta\": true", ini.Replace("\r", ""));
+        Assert.Contains("\"autoCalibrateNova\": true,\n  \"extendedCalibration\": false,\n  \"serialEnabled\": false,\n  \"useFirmwareBeta\": true,\n"
+            + "  \"useSoftwareBranch\": \"beta\"", ini.Replace("\r", ""));
 
         p.Devices(Devices()); // no Nova to calibrate right away
         Start(p).WaitFor("[SGConnect] serial connections disabled");
         p.Send("click menuButton");
         p.Send("wait 0.4");
         p.Send("click settingsButton");
+        screen = Screen(p, 0.4);
         Assert.Contains("toggle_NovaAutoCal\n      slider: Slider 1 [0..1]\n    toggle_SerialConnections\n      slider: Slider 0 [0..1]\n"
-            + "    toggle_FirmwareBetaProgram\n      slider: Slider 1 [0..1]\n    toggle_ExtendedCalibration\n      slider: Slider 0 [0..1]", Screen(p, 0.4));
+            + "    toggle_FirmwareBetaProgram\n      slider: Slider 1 [0..1]\n    toggle_ExtendedCalibration\n      slider: Slider 0 [0..1]", screen);
+        ShowWhen(p, "branchDropDown: Dropdown 1 \"beta\"\n");
         p.Quit();
     }
 
