@@ -11,11 +11,18 @@ using UnityEngine.Events;
 
 public class Nova2_FirmwareBinaries : MonoBehaviour
 {
-    private static string firmwareRepoBaseURL = @"https://firmware-repo.example/main/";
+    private static string firmwareRepoBaseURL = RepoRoot(@"https://firmware-repo.example/main/");
     private static string versionInfFile = @"FirmwareUpdates.json";
 
     //Beta and Base are split to ensure we can still deploy updates to Base, if a specific party needs it, without getting Beta on the Base Program.
-    private static string firmwareRepoBetaURL = @"https://firmware-repo.example/beta/";
+    private static string firmwareRepoBetaURL = RepoRoot(@"https://firmware-repo.example/beta/");
+
+    /// <summary> SENSECOM_FIRMWARE_REPO, if set, replaces the repository root of these URLs. </summary>
+    private static string RepoRoot(string url)
+    {
+        string root = Environment.GetEnvironmentVariable("SENSECOM_FIRMWARE_REPO");
+        return string.IsNullOrEmpty(root) ? url : url.Replace("https://firmware-repo.example/", root.TrimEnd('/') + "/");
+    }
 
     public static string FirmwareRepoURL { get { return (SC_FirmwareUpdates.UsingBetaProgram ? firmwareRepoBetaURL : firmwareRepoBaseURL); } }
 
