@@ -168,7 +168,9 @@ namespace UnityEngine
                 return list;
             }
             if (!(token is JObject json) || typeof(Object).IsAssignableFrom(type)) return existing;
-            object obj = existing ?? Activator.CreateInstance(type, true);
+            // as Unity's serializer, a class without a parameterless constructor is made without calling one
+            object obj = existing ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             foreach (FieldInfo f in Serialization.Fields(type))
             {
                 JProperty p = json.Property(f.Name, StringComparison.Ordinal);
