@@ -16,6 +16,7 @@ public static partial class Scenes
         SC_MainLogic main = SceneKit.Make<SC_MainLogic>(fields: p => p == "panelTemplate" ? SceneKit.Skip : null);
         main.panelTemplate = SceneKit.Make<SC_DevicePanel>("panelTemplate", main.transform, p => p == "mainPanel" ? main : null).gameObject;
         main.panelTemplate.SetActive(false);
+        main.panelTemplate.GetComponent<SC_DevicePanel>().firmwareImage.sprite = new Sprite("FirmwareWarning");
         foreach (SC_DevicePanel holder in new[] { main.leftHandPlaceHolder, main.rightHandPlaceHolder })
         {
             holder.transform.SetParent(main.devicesGroup.transform, false);

@@ -553,6 +553,7 @@ public class SC_MainLogic : MonoBehaviour
 
     void OnDestroy()
     {
+        Nova2_FirmwareBinaries.DownloadFinished.RemoveListener(RecheckFirmwareVersions);
     }
 
     /// Called when a user requests details about a device (via the right-click menu)
@@ -665,6 +666,7 @@ public class SC_MainLogic : MonoBehaviour
         SetupUI();
         UpdateDebugText("Initialized with code " + SC_ConnectionSetup.initCode);
         UpdateUI();
+        Nova2_FirmwareBinaries.DownloadFinished.AddListener(RecheckFirmwareVersions);
     }
 
     /// Update is called once per frame, but we only wish to run certain functions every second or so.
