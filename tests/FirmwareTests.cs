@@ -94,7 +94,7 @@ public class FirmwareTests
         using Player p = Run("SenseCom_Base", null, Nova2("NOVA-2-R-0007", "right", "v1.3.0", serial + ", \"port\": \"COM7\"", "Nova2.0-BTS"));
         Details(p, "NOVA-2-R-0007");
         p.Send("click firmwareButton");
-        p.WaitFor("Detected Nova 2 BTS to BLE Update.");
+        Assert.Contains("Detected Nova 2 BTS to BLE Update.", p.WaitFor("Changing State to StartFirmwareUpload"));
         p.Send("click uploadButton");
         p.WaitFor("[Device NOVA-2-R-0007] firmware upload finished: v2.2.0, now a BLE glove named NOVA-2-R-0007");
         Assert.Contains("Please un-pair NOVA-2-R-0007 from your Bluetooth Devices to finalize the process.", p.Show());
