@@ -12,7 +12,7 @@ public static class Program
     /// <summary> --scene NAME (default SenseCom_Base); other arguments are left for the scripts. </summary>
     public static int Main(string[] args)
     {
-        int at = Array.IndexOf(args, "--scene");
+        int at = Array.LastIndexOf(args, "--scene");
         string scene = at >= 0 && at + 1 < args.Length ? args[at + 1] : "SenseCom_Base";
 
         Engine.DataPath = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
