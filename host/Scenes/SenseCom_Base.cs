@@ -34,6 +34,11 @@ public static partial class Scenes
         }
         main.goPairButton.transform.SetParent(main.warningPopup.transform, false);
         SG_Util.SetButtonText(main.goPairButton, "Pair");
+        Button getSoftware = SceneKit.Child<Button>(main.warningPopup.transform, "getSoftwareBtn"); // "Get Software", from the warning menu
+        SG_Util.SetButtonText(getSoftware, "Get Software");
+        SC_WebsiteBtn site = getSoftware.gameObject.AddComponent<SC_WebsiteBtn>();
+        site.button = getSoftware;
+        site.website = SC_VersionInfo.archiveRoot + "Gartatix/SenseCom/releases/latest";
         SG_Util.SetButtonText(main.detailWindow.diagnosticsBtn, "Troubleshoot");
         SG_Util.SetButtonText(main.detailWindow.firmwareButton, "Update Firmware");
         Button close = SceneKit.Child<Button>(main.detailWindow.transform, "closeBtn");
