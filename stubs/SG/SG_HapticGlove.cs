@@ -21,12 +21,6 @@ namespace SG
         protected HapticGlove linkedGlove = null;
         protected bool wasConnected = false;
 
-        /// <summary> The glove this component is linked to, or null if none has connected yet. </summary>
-        public HapticGlove InternalGlove
-        {
-            get { CheckForDevices(); return linkedGlove; }
-        }
-
         public bool IsConnected()
         {
             CheckForDevices();

@@ -19,11 +19,7 @@ namespace SG.Util
         /// <summary> The ZenroZa folder where settings, logs and profiles are kept, ending with a separator. </summary>
         public static string ZenroZaDir
         {
-            get
-            {
-                string dir = SGCore.Util.FileIO.GetZenroZaFileDirectory();
-                return dir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir : dir + Path.DirectorySeparatorChar;
-            }
+            get { return SGCore.Util.FileIO.GetZenroZaFileDirectory() + Path.DirectorySeparatorChar; }
         }
 
         /// <summary> Sets the text of the Text component on (or below) a button. </summary>
