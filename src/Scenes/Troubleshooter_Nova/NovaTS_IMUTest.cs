@@ -3,10 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using SG;
 using SG.Util;
-using SGCore;
 using SGCore.Kinematics;
 using SGCore.Nova;
-using SGCore.Util;
 
 /// <summary> The "IMU" page of the Nova troubleshooter: shows the glove's wrist rotation, raw and re-aligned to a zero rotation. </summary>
 public class NovaTS_IMUTest : NovaTS_ValidateStep

@@ -14,8 +14,6 @@ public class SC_TroubleShootStep : MonoBehaviour, ITroubleshootStep
     /// <summary> Objects shown only while this step is open. </summary>
     public GameObject[] testAssets = new GameObject[0];
 
-    protected SC_TroubleShootLogic mainLogic;
-
     /// <summary> The glove this step is testing. Set when the step opens. </summary>
     public HapticGlove TestDevice { get; protected set; }
 
@@ -45,7 +43,6 @@ public class SC_TroubleShootStep : MonoBehaviour, ITroubleshootStep
     public virtual void SetupTest(SC_TroubleShootLogic mainScript)
     {
         SetAssets(testAssets, true); //wake them up once
-        mainLogic = mainScript;
         SetSingleAssets(false);
     }
 
