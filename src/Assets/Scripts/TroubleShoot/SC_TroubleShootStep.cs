@@ -39,7 +39,7 @@ public class SC_TroubleShootStep : MonoBehaviour, ITroubleshootStep
         base.enabled = enabled;
     }
 
-    /// <summary> Called after the TroubleshootLogic has added this step to it's list. Links the main script and hides the assets. </summary>
+    /// <summary> Called after the TroubleshootLogic has added this step to it's list. Hides the assets. </summary>
     public virtual void SetupTest(SC_TroubleShootLogic mainScript)
     {
         SetAssets(testAssets, true); //wake them up once
