@@ -58,7 +58,7 @@ public sealed class ReleaseServer : IDisposable
     void Answer(HttpListenerContext c, bool verbose)
     {
         string[] p = Uri.UnescapeDataString(c.Request.Url.AbsolutePath).Trim('/').Split('/');
-        string rest = string.Join("/", p.Skip(Math.Min(p.Length, 4))), root = "http://" + c.Request.Url.Authority + "/";
+        string rest = string.Join("/", p.Skip(4)), root = "http://" + c.Request.Url.Authority + "/";
         object json = null;
         byte[] body = null;
         try
@@ -70,12 +70,15 @@ public sealed class ReleaseServer : IDisposable
                 else if (rest == "releases/latest") json = all.FirstOrDefault();
                 else if (rest.StartsWith("releases/tags/")) json = all.Find(r => r["tag_name"] == rest.Substring(14));
                 else if (rest == "branches") json = Directory.GetDirectories(Path.Combine(releases, "branches")).Select(d => new { name = Path.GetFileName(d) });
-                else if (rest.StartsWith("zipball/") && Directory.Exists(Path.Combine(releases, "releases", rest.Substring(8))))
-                    body = Zip(p[2] + "-" + p[3] + "-" + rest.Substring(8), Path.Combine(releases, "releases", rest.Substring(8)), rest.Substring(8));
+                else if (rest.StartsWith("zipball/"))
+                {
+                    string tag = rest.Substring(8), tree = Path.Combine(releases, "releases", tag);
+                    if (Directory.Exists(tree)) body = Zip(p[2] + "-" + p[3] + "-" + tag, tree, tag);
+                }
             }
             else if (p.Length > 4 && p[0] == "raw") // raw/<owner>/<repo>/<branch>/<file>
             {
-                string file = Path.Combine(releases, "branches", p[3], string.Join("/", p.Skip(4)));
+                string file = Path.Combine(releases, "branches", p[3], rest);
                 if (File.Exists(file)) body = File.ReadAllBytes(file);
             }
             else if (p.Length == 6 && string.Join("/", p.Skip(2).Take(3)) == "archive/refs/heads" && p[5].EndsWith(".zip")) // <owner>/<repo>/archive/refs/heads/<branch>.zip

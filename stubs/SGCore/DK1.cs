@@ -63,14 +63,7 @@ namespace SGCore.SG
 
         internal override float[] MinimalMovement { get { return Enumerable.Repeat((float)(10 * Math.PI / 180), 20).ToArray(); } }
 
-        internal override string[] Channels
-        {
-            get
-            {
-                string[] fingers = Enum.GetNames(typeof(Finger));
-                return fingers.Select(f => "FFB " + f).Concat(fingers.Select(f => "Vibro " + f)).Append("Thumper").ToArray();
-            }
-        }
+        internal override string[] Channels { get { return ChannelNames(5, typeof(Finger)).Append("Thumper").ToArray(); } }
 
         public override DeviceType GetDeviceType() { return DeviceType.ZenroZa_DK1; }
 

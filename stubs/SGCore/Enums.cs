@@ -4,8 +4,8 @@ namespace SGCore
     /// <summary> The kind of device. Scripts spell the same kind differently; those names share a value. The first name of each value is what ToString() gives. </summary>
     public enum DeviceType
     {
-        UNKNOWN = 0, Unknown = 0,
-        BETA = 1, Beta = 1,
+        UNKNOWN = 0,
+        BETA = 1,
         ZenroZa_DK1 = 2, StretchSense = 2, ZENROZA = 2, SenseCommDK1 = 2,
         Nova1 = 3, NOVA1 = 3, NOVA = 3, SenseCommNova = 3, SG_HapticGlove_Nova = 3,
         Nova2 = 4, NOVA2 = 4, NOVA_2_GLOVE = 4, BLE_SenseCommNova = 4, SG_HapticGlove_Nova_2 = 4, Nova = 4,

@@ -1,5 +1,6 @@
 // Stand-in for the maker's device API (SGCore): haptic gloves (Nova, Nova 2), their sensor data and haptic commands.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using SGCore.Haptics;
@@ -65,6 +66,12 @@ namespace SGCore
         }
 
         public GloveInfo GetGloveModel() { return new GloveInfo(this); }
+
+        /// <summary> Force feedback channels of the first ffbFingers fingers, then a vibration channel per motor. </summary>
+        internal static IEnumerable<string> ChannelNames(int ffbFingers, Type motors)
+        {
+            return Enum.GetNames(typeof(Finger)).Take(ffbFingers).Select(f => "FFB " + f).Concat(Enum.GetNames(motors).Select(m => "Vibro " + m));
+        }
     }
 
     /// <summary> What a glove is made of. </summary>
@@ -131,10 +138,7 @@ namespace SGCore.Nova
 
         internal override float[] MinimalMovement { get { return GetMinimalSensorMovement(); } }
 
-        internal override string[] Channels
-        {
-            get { return new string[] { "FFB Thumb", "FFB Index", "FFB Middle", "FFB Ring" }.Concat(Enum.GetNames(typeof(Nova_VibroMotors)).Select(m => "Vibro " + m)).ToArray(); }
-        }
+        internal override string[] Channels { get { return ChannelNames(4, typeof(Nova_VibroMotors)).ToArray(); } }
 
         public override DeviceType GetDeviceType() { return DeviceType.Nova1; }
 
@@ -186,10 +190,7 @@ namespace SGCore.Nova
 
         internal override float[] MinimalMovement { get { return new float[] { 150, 200, 200, 200, 200, 200 }; } }
 
-        internal override string[] Channels
-        {
-            get { return new string[] { "FFB Thumb", "FFB Index", "FFB Middle", "FFB Ring" }.Concat(Enum.GetNames(typeof(Nova2_VibroMotors)).Select(m => "Vibro " + m)).Append("Squeeze").ToArray(); }
-        }
+        internal override string[] Channels { get { return ChannelNames(4, typeof(Nova2_VibroMotors)).Append("Squeeze").ToArray(); } }
 
         public override DeviceType GetDeviceType() { return DeviceType.Nova2; }
 

@@ -73,7 +73,7 @@ namespace SGCore
         public static bool GetNearbyBLEDevices(out string json)
         {
             Sim.Refresh();
-            var nearby = Sim.all.Where(d => d.connection == SGDevice.ConnectionType.BLE_Nova && d.inFile && d.switchedOn && !d.paired && !Sim.registered.Contains(d.LocalName))
+            var nearby = Sim.all.Where(d => d.connection == SGDevice.ConnectionType.BLE_Nova && d.inFile && d.switchedOn && !d.Known)
                 .Select(d => new { Address = d.address, Localname = d.LocalName });
             json = JsonConvert.SerializeObject(new { Devices = nearby });
             return true;

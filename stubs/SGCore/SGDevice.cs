@@ -226,6 +226,9 @@ namespace SGCore
 
         internal string LocalName { get { return string.IsNullOrEmpty(localName) ? id : localName; } }
 
+        /// <summary> A BLE glove the library connects to: paired, or registered in this process. </summary>
+        internal bool Known { get { return paired || Sim.registered.Contains(LocalName); } }
+
         /// <summary> Switched on, in the file, not idle or rebooting, and its connection is enabled (serial) or known (BLE: paired or registered). </summary>
         internal bool Reachable()
         {
@@ -233,7 +236,7 @@ namespace SGCore
             {
                 return false;
             }
-            return connection == ConnectionType.BLE_Nova ? paired || Sim.registered.Contains(LocalName) : Sim.serialEnabled;
+            return connection == ConnectionType.BLE_Nova ? Known : Sim.serialEnabled;
         }
 
         internal void Apply(JObject e)
@@ -300,11 +303,7 @@ namespace SGCore
     public static class DeviceList
     {
         /// <summary> Every device that connected at least once in this process, also when it has disconnected since. </summary>
-        public static SGDevice[] GetDevices()
-        {
-            Sim.Refresh();
-            return Sim.seen.ToArray();
-        }
+        public static SGDevice[] GetDevices() { return GetDevices<SGDevice>(); }
 
         public static T[] GetDevices<T>() where T : SGDevice
         {
@@ -349,7 +348,7 @@ namespace SGCore
                 string port = Sim.FilePort(d, true);
                 if (d.connection == SGDevice.ConnectionType.BLE_Nova)
                 {
-                    if (d.paired || Sim.registered.Contains(d.LocalName))
+                    if (d.Known)
                     {
                         ENovaBleState state = SGConnect.Uploading(d) ? ENovaBleState.FW_UPLOADING : connected ? ENovaBleState.READY
                             : d.idle ? ENovaBleState.DISCONNECTED : d.everConnected ? ENovaBleState.DEVICE_NOT_FOUND : ENovaBleState.SCANNING;
