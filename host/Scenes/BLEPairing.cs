@@ -1,4 +1,5 @@
 // Scene BLEPairing: the paired and nearby BLE glove lists, their item templates, the confirm box and the back button.
+using SG.Util;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,11 +16,11 @@ public static partial class Scenes
             "nearbyDeviceParent" => nearby,
             _ => null,
         });
-        Label(logic.pairedDeviceTemplate.UnpairButton, "Unpair");
-        Label(logic.confirmBox.confirmButtonElement, "Confirm");
-        Label(logic.confirmBox.cancelButtonElement, "Cancel");
+        SG_Util.SetButtonText(logic.pairedDeviceTemplate.UnpairButton, "Unpair");
+        SG_Util.SetButtonText(logic.confirmBox.confirmButtonElement, "Confirm");
+        SG_Util.SetButtonText(logic.confirmBox.cancelButtonElement, "Cancel");
         Button back = SceneKit.Child<Button>(canvas, "backBtn");
-        Label(back, "Back");
+        SG_Util.SetButtonText(back, "Back");
         back.onClick.AddListener(logic.ReturnToMain);
 
         // a scroll view with a heading; items go into its content
@@ -29,6 +30,5 @@ public static partial class Scenes
             SC_StaticScrollList list = SceneKit.Make<SC_StaticScrollList>(name, canvas);
             return SceneKit.Child<RectTransform>(list.viewPort, "content");
         }
-        void Label(Button button, string text) => button.GetComponentInChildren<Text>().text = text;
     }
 }

@@ -27,10 +27,7 @@ public static partial class Scenes
         DK1_IMUTest imu = TSStep<DK1_IMUTest>(canvas, "IMU", f => f == "calibratedIMU" ? typeof(SC_ColorCube) : null);
         SG_Util.SetButtonText(imu.calibrButton, "Re-zero");
         TSMirror(imu.sensorText);
-        TS_SubmitForm report = TSStep<TS_SubmitForm>(canvas, "Contact Support");
-        SG_Util.SetButtonText(report.websiteButton, "Website");
-        SG_Util.SetButtonText(report.sgDocsBtn, "Documentation");
-        SG_Util.SetButtonText(report.locateLogsButton, "Generate Report");
+        TS_SubmitForm report = SubmitForm(TSStep<TS_SubmitForm>(canvas, "Contact Support"));
 
         DK1_TroubleShoot_v2 logic = SceneKit.Make<DK1_TroubleShoot_v2>(null, canvas, f => f switch
         {
@@ -39,9 +36,7 @@ public static partial class Scenes
             "rightHandGloveModel" => right,
             _ => null,
         });
-        SG_Util.SetButtonText(logic.prevBtn, "Previous");
-        SG_Util.SetButtonText(logic.nextBtn, "Next");
-        SG_Util.SetButtonText(SceneKit.Make<SC_BackButton>(null, logic.transform).backBtn, "Back");
+        NavButtons(logic);
     }
 
     /// <summary> A troubleshooter step (or Nova_Troubleshoot page) with its title; its widgets go into one panel, its test assets, shown while it is open. </summary>
@@ -50,9 +45,15 @@ public static partial class Scenes
         T step = SceneKit.Make<T>(typeof(T).Name, parent, f => f == "testAssets" || f == "troubleShooter" ? SceneKit.Skip : fields?.Invoke(f));
         Transform panel = SceneKit.Child<RectTransform>(step.transform, "panel");
         foreach (Transform child in step.transform.Cast<Transform>().ToList()) if (child != panel) child.SetParent(panel, false);
-        typeof(T).GetField("testAssets").SetValue(step, new[] { panel.gameObject });
-        if (title != null) typeof(T).GetField(step is NovaTS_ValidateStep ? "subTitle" : "testTitle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(step, title);
+        SetStep(step, new[] { panel.gameObject }, title);
         return step;
+    }
+
+    /// <summary> Sets a step's test assets and, unless null, its title (protected fields that the step scripts share by name, not by a base class). </summary>
+    static void SetStep(MonoBehaviour step, GameObject[] assets, string title)
+    {
+        step.GetType().GetField("testAssets").SetValue(step, assets);
+        if (title != null) step.GetType().GetField(step is NovaTS_ValidateStep ? "subTitle" : "testTitle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(step, title);
     }
 
     /// <summary> A 3D text beside a UI text, mirroring it. </summary>

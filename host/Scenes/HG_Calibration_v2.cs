@@ -1,5 +1,6 @@
 // Scene HG_Calibration_v2: the plugin's hand calibration of the Nova / Nova 2 gloves, the legacy profiles, and a back button.
 using SG;
+using SG.Util;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,7 +19,7 @@ public static partial class Scenes
         SG_CalibrationVoid calibration = SceneKit.Make<SG_CalibrationVoid>(null, scene.transform);
         SceneKit.Make<SC_LegacyCalibration>(null, scene.transform, f => f == "calLogic" ? calibration : null);
         Button back = SceneKit.Child<Button>(scene.transform, "backButton");
-        back.GetComponentInChildren<Text>().text = "Back";
+        SG_Util.SetButtonText(back, "Back");
         back.onClick.AddListener(scene.ReturnToMain);
         return calibration;
     }

@@ -12,7 +12,8 @@ public static partial class Scenes
         Nova2_SqueezeTests squeeze = SceneKit.Make<Nova2_SqueezeTests>(null, logic.transform);
         Nova2_VibroTests vibration = SceneKit.Make<Nova2_VibroTests>(null, logic.transform, p => p == "vibrationPatterns" ? new[] { Waveform(VibrationLocation.Thumb_Tip),
             Waveform(VibrationLocation.Index_Tip), Waveform(VibrationLocation.Palm_IndexSide), Waveform(VibrationLocation.WholeHand) } : p == "vibrationButtons" ? 4 : null);
-        Steps(logic, preview, sensors.sensorSliders, sensors, "Sensor Output", squeeze, "Squeeze", vibration, "Vibration", SubmitForm(logic), "Contact Support");
+        Steps(logic, preview, sensors.sensorSliders, sensors, "Sensor Output", squeeze, "Squeeze", vibration, "Vibration",
+            SubmitForm(SceneKit.Make<TS_SubmitForm>(null, logic.transform)), "Contact Support");
         SG_Util.SetButtonText(sensors.resetCalBtn, "Reset Calibration");
         squeeze.strapSlider.Title = "Squeeze";
         SG_Util.SetButtonText(squeeze.onButton, "On");

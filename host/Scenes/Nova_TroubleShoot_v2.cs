@@ -1,7 +1,6 @@
 // Scene Nova_TroubleShoot_v2: the Nova troubleshooter (Nova_Troubleshoot_v2) with its sensor, vibration, connection and report steps, and a hand model per side.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using SG;
 using SG.Util;
 using UnityEngine;
@@ -17,7 +16,8 @@ public static partial class Scenes
         Nova_VibrationTests vibration = SceneKit.Make<Nova_VibrationTests>(null, logic.transform, p => p == "vibrationPatterns"
             ? new[] { Waveform(VibrationLocation.Thumb_Tip), Waveform(VibrationLocation.Index_Tip), Waveform(VibrationLocation.WholeHand) } : p == "vibrationButtons" ? 3 : null);
         SC_BluetoothTests connection = SceneKit.Make<SC_BluetoothTests>(null, logic.transform);
-        Steps(logic, preview, sensors.sensorSliders, sensors, "Sensor Output", vibration, "Vibration", connection, "Connection", SubmitForm(logic), "Contact Support");
+        Steps(logic, preview, sensors.sensorSliders, sensors, "Sensor Output", vibration, "Vibration", connection, "Connection",
+            SubmitForm(SceneKit.Make<TS_SubmitForm>(null, logic.transform)), "Contact Support");
         SG_Util.SetButtonText(sensors.resetCalBtn, "Reset Calibration");
         SG_Util.SetButtonText(vibration.testAllButton, "Test All");
     }
@@ -31,16 +31,21 @@ public static partial class Scenes
         left.handSide = HandSide.LeftHand;
         left.gloveHardware.connectsToType = right.gloveHardware.connectsToType = type;
         T logic = SceneKit.Make<T>(null, null, p => p == "leftHandModel" ? left : p == "rightHandModel" ? right : p == "testScripts" ? SceneKit.Skip : null);
-        SG_Util.SetButtonText(logic.nextBtn, "Next");
-        SG_Util.SetButtonText(logic.prevBtn, "Previous");
-        SG_Util.SetButtonText(SceneKit.Make<SC_BackButton>(null, logic.transform).backBtn, "Back");
+        NavButtons(logic);
         return logic;
     }
 
-    /// <summary> The last step of a troubleshooter: contact support and generate a report. </summary>
-    static TS_SubmitForm SubmitForm(SC_TroubleShootLogic logic)
+    /// <summary> Labels a troubleshooter's Next and Previous buttons and gives it a Back button. </summary>
+    static void NavButtons(SC_TroubleShootLogic logic)
     {
-        TS_SubmitForm form = SceneKit.Make<TS_SubmitForm>(null, logic.transform);
+        SG_Util.SetButtonText(logic.nextBtn, "Next");
+        SG_Util.SetButtonText(logic.prevBtn, "Previous");
+        SG_Util.SetButtonText(SceneKit.Make<SC_BackButton>(null, logic.transform).backBtn, "Back");
+    }
+
+    /// <summary> Labels the last step of a troubleshooter: contact support and generate a report. </summary>
+    static TS_SubmitForm SubmitForm(TS_SubmitForm form)
+    {
         SG_Util.SetButtonText(form.websiteButton, "Website");
         SG_Util.SetButtonText(form.sgDocsBtn, "Documentation");
         SG_Util.SetButtonText(form.locateLogsButton, "Generate Report");
@@ -58,8 +63,7 @@ public static partial class Scenes
             MonoBehaviour step = (MonoBehaviour)stepsAndTitles[2 * i];
             List<GameObject> assets = new List<GameObject>();
             foreach (Transform child in step.transform) assets.Add(child.gameObject);
-            step.GetType().GetField("testAssets").SetValue(step, assets.ToArray());
-            step.GetType().GetField("testTitle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(step, stepsAndTitles[2 * i + 1]);
+            SetStep(step, assets.ToArray(), (string)stepsAndTitles[2 * i + 1]);
             logic.testScripts[i] = step;
         }
     }

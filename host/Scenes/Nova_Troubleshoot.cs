@@ -65,12 +65,8 @@ public static partial class Scenes
 
     static SG_CustomWaveform NovaWave(VibrationLocation motor, float duration)
     {
-        SG_CustomWaveform wave = ScriptableObject.CreateInstance<SG_CustomWaveform>();
-        wave.name = motor.ToString();
-        wave.intendedMotor = motor;
-        wave.amplitude = 1f;
+        SG_CustomWaveform wave = Waveform(motor);
         wave.duration_s = duration;
-        wave.frequency = 80f;
         return wave;
     }
 }

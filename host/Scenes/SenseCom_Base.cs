@@ -80,11 +80,6 @@ public static partial class Scenes
         Popup(n, "swDismissPopup", "You will not be reminded of this release again.", "installAnywayButton", "Install anyway",
             "dismissAnywayBtn", "Remind me later", "confirmNoRemindBtn", "Don't remind me");
 
-        static void Label(Transform parent, string text)
-        {
-            SceneKit.Child<Text>(parent, "Text").text = text;
-        }
-
         // The "updates available" dot of a menu.
         static void Bubble(Transform owner)
         {
@@ -103,5 +98,11 @@ public static partial class Scenes
                 SG_Util.SetButtonText(b.GetComponent<Button>(), buttons[i + 1]);
             }
         }
+    }
+
+    /// <summary> A text "Text" under PARENT: the message of a popup or overlay. </summary>
+    static void Label(Transform parent, string text)
+    {
+        SceneKit.Child<Text>(parent, "Text").text = text;
     }
 }

@@ -23,6 +23,6 @@ public static partial class Scenes
         foreach (var (button, text) in new[] { ("backBtn", "Back"), ("installBtn", "Install"), ("specificBtn", "Other version"),
             ("specificInstallGroup/installSpecificBtn", "Install"), ("specificInstallGroup/closeSpecificBtn", "Close") })
             SG_Util.SetButtonText(root.Find(button).GetComponent<Button>(), text);
-        SceneKit.Child<Text>(root.Find("installOverLay"), "Text").text = "Starting the updater...";
+        Label(root.Find("installOverLay"), "Starting the updater...");
     }
 }
