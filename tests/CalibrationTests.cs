@@ -23,26 +23,12 @@ public class CalibrationTests
         return "{\"kind\":\"DK1\",\"id\":\"DK1-" + hand[0] + "\",\"hand\":\"" + hand + "\",\"connection\":\"USB\",\"port\":\"COM" + hand.Length + "\",\"sensors\":[" + string.Join(",", sensors) + "]}";
     }
 
-    /// <summary> Shows the screen until it holds (or, with present false, no longer holds) TEXT. </summary>
-    static string ShowUntil(Player p, string text, bool present = true)
-    {
-        string screen = "";
-        for (int i = 0; i < 40; i++)
-        {
-            screen = p.Show();
-            if (screen.Contains(text) == present) return screen;
-            Thread.Sleep(250);
-        }
-        Assert.Fail((present ? "Never showed '" : "Kept showing '") + text + "':\n" + screen);
-        return null;
-    }
-
     [Fact]
     public void CalibrationScenesHoldTheirFields()
     {
         using Player p = new Player(Devices(Nova));
         p.Start("HG_Calibration_Extended");
-        string screen = ShowUntil(p, "(5)");
+        string screen = p.ShowUntil("(5)");
         Assert.Contains("  title: Text \"Extended hand calibration\"", screen);
         Assert.Contains("    instructionText: Text \"Left hand: Open your hand and stretch your fingers (5)\"", screen);
         Assert.Contains("  backButton: Button\n    Text: Text \"Back\"", screen);
@@ -57,11 +43,11 @@ public class CalibrationTests
         p.Send("wait 1.5");
         Assert.DoesNotContain("calibrationButton", p.Show());
         p.Devices(Devices(DK1("right"), Nova));
-        ShowUntil(p, "calibrationButton: Button");
+        p.ShowUntil("calibrationButton: Button");
         p.Devices(Devices(DK1("right")));
-        ShowUntil(p, "calibrationButton", false);
+        p.ShowUntil("calibrationButton", false);
         p.Devices(Devices(DK1("right"), Nova));
-        ShowUntil(p, "calibrationButton: Button");
+        p.ShowUntil("calibrationButton: Button");
         p.Send("click calibrationButton");
         p.WaitFor("[Device NOVA-L-0001] reset calibration");
         p.Send("scene");
@@ -122,7 +108,7 @@ public class CalibrationTests
         p.Start("SC_ZenroZaCal");
         Assert.Contains("instructionText: Text \"Connect a DK1 glove to calibrate it.\"", p.Show());
         p.Devices(Devices(DK1("left", open), DK1("right", open)));
-        string screen = ShowUntil(p, "DK1_Right");
+        string screen = p.ShowUntil("DK1_Right");
         Assert.Contains("  leftHand\n    handModel: Image DK1_Left\n", screen);
         foreach (var pose in poses)
         {
@@ -144,7 +130,7 @@ public class CalibrationTests
         using Player p = new Player(Devices(DK1("left")));
         p.Start("SC_ZenroZaCal");
         p.WaitFor("lets get started");
-        Assert.Contains("leftHandInstr: Text \"Collecting", ShowUntil(p, "leftHandInstr"));
+        Assert.Contains("leftHandInstr: Text \"Collecting", p.ShowUntil("leftHandInstr"));
         Assert.DoesNotContain("[Exception]", p.Output);
         p.Quit();
     }

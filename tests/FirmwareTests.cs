@@ -1,18 +1,11 @@
 // Tests of the Nova 2 firmware jobs: the firmware database and warning, the upload screens, the BTS to BLE update, an unreachable repository.
-using System;
 using System.IO;
 using Xunit;
 
 public class FirmwareTests
 {
     /// <summary> stubs/firmware-repo of this source tree. </summary>
-    static readonly string Repo = FindRepo(AppContext.BaseDirectory);
-
-    static string FindRepo(string dir)
-    {
-        string repo = Path.Combine(dir, "stubs", "firmware-repo");
-        return Directory.Exists(repo) ? repo : FindRepo(Path.GetDirectoryName(dir));
-    }
+    static readonly string Repo = Path.Combine(Player.Repo, "stubs", "firmware-repo");
 
     /// <summary> A Nova 2 entry of the devices file, on BLE and paired unless CONNECTION says otherwise. </summary>
     static string Nova2(string id, string hand, string firmware, string connection = "\"connection\": \"BLE\", \"paired\": true", string hardware = "Nova2.0")

@@ -1,9 +1,5 @@
 // Tests of SenseCom's main window (scene SenseCom_Base): start and shutdown, device panels, details, identify, menu and settings, rescan.
-using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Xunit;
 
 public class MainWindowTests
@@ -17,34 +13,12 @@ public class MainWindowTests
 
     static string Devices(params string[] devices) { return ("{'devices':[" + string.Join(",", devices) + "]}").Replace('\'', '"'); }
 
-    static readonly string Repo = FindRepo(AppContext.BaseDirectory);
-
-    static string FindRepo(string dir) { return File.Exists(Path.Combine(dir, "SenseCom.slnx")) ? dir : FindRepo(Path.GetDirectoryName(dir)); }
-
     /// <summary> SenseCom on these devices, with the sample firmware repository and no reachable release host (unless set). </summary>
     static Player Start(Player p)
     {
-        p.Env["SENSECOM_FIRMWARE_REPO"] = "file://" + Path.Combine(Repo, "stubs", "firmware-repo") + "/";
+        p.Env["SENSECOM_FIRMWARE_REPO"] = "file://" + Path.Combine(Player.Repo, "stubs", "firmware-repo") + "/";
         p.Env.TryAdd("SENSECOM_RELEASE_SERVER", "http://127.0.0.1:9/");
         return p.Start("SenseCom_Base");
-    }
-
-    static ReleaseServer Server()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return new ReleaseServer(port, Path.Combine(Repo, "stubs", "releases"), Path.Combine(Repo, "build", "SenseCom"));
-    }
-
-    /// <summary> Shows the screen until it holds TEXT, as the release check runs in the background. </summary>
-    static string ShowWhen(Player p, string text)
-    {
-        string screen = p.Show();
-        for (int i = 0; i < 50 && !screen.Contains(text); i++, Thread.Sleep(200)) screen = p.Show();
-        Assert.Contains(text, screen);
-        return screen;
     }
 
     static string Screen(Player p, double wait)
@@ -172,7 +146,7 @@ public class MainWindowTests
     [Fact]
     public void MenuAndSettingsAreSavedAndReadBack()
     {
-        using ReleaseServer server = Server();
+        using ReleaseServer server = Player.Server();
         using Player p = new Player(Devices(NovaL, Nova2R.Replace("v2.1.0", "v2.2.0")));
         p.Env["SENSECOM_RELEASE_SERVER"] = server.Url;
         Start(p);
@@ -184,7 +158,7 @@ public class MainWindowTests
         Assert.Contains("toggle_NovaAutoCal\n      slider: Slider 0 [0..1]\n    toggle_SerialConnections\n      slider: Slider 1 [0..1]\n"
             + "    toggle_FirmwareBetaProgram\n      slider: Slider 0 [0..1]\n    toggle_ExtendedCalibration\n      slider: Slider 1 [0..1]", screen);
         Assert.DoesNotContain("FirmwareWarning", screen);
-        ShowWhen(p, "branchDropDown: Dropdown 0 \"Latest Stable\"\n"); // interactable once the branches are in
+        p.ShowUntil("branchDropDown: Dropdown 0 \"Latest Stable\"\n"); // interactable once the branches are in
         p.Send("set branchDropDown beta");
         p.Send("click toggle_FirmwareBetaProgram");
         Assert.Contains("firmwareImage: Image FirmwareWarning", Screen(p, 1)); // v2.3.0 in the beta repository
@@ -211,7 +185,7 @@ public class MainWindowTests
         screen = Screen(p, 0.4);
         Assert.Contains("toggle_NovaAutoCal\n      slider: Slider 1 [0..1]\n    toggle_SerialConnections\n      slider: Slider 0 [0..1]\n"
             + "    toggle_FirmwareBetaProgram\n      slider: Slider 1 [0..1]\n    toggle_ExtendedCalibration\n      slider: Slider 0 [0..1]", screen);
-        ShowWhen(p, "branchDropDown: Dropdown 1 \"beta\"\n");
+        p.ShowUntil("branchDropDown: Dropdown 1 \"beta\"\n");
         p.Quit();
     }
 

@@ -3,12 +3,31 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
 
 public sealed class Player : IDisposable
 {
+    /// <summary> The root of this source tree. </summary>
+    public static readonly string Repo = FindRepo(AppContext.BaseDirectory);
+
+    static string FindRepo(string dir) { return File.Exists(Path.Combine(dir, "SenseCom.slnx")) ? dir : FindRepo(Path.GetDirectoryName(dir)); }
+
+    public static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    /// <summary> The release-server stand-in on a free port, with the sample releases and the build's program folder. </summary>
+    public static ReleaseServer Server() { return new ReleaseServer(FreePort(), Path.Combine(Repo, "stubs", "releases"), Path.Combine(Repo, "build", "SenseCom")); }
+
     /// <summary> HOME and XDG_CONFIG_HOME of this run, so each run has its own ZenroZa folder. </summary>
     public readonly string Home = Path.Combine(Path.GetTempPath(), "sc-test-" + Guid.NewGuid().ToString("N"));
     public string ZenroZa => Path.Combine(Home, ".config", "ZenroZa");
@@ -110,6 +129,20 @@ public sealed class Player : IDisposable
         }
         int end = since.IndexOf("\n\n", start);
         return end < 0 ? since.Substring(start) : since.Substring(start, end - start + 1);
+    }
+
+    /// <summary> Shows the screen until it holds TEXT (or, with PRESENT false, no longer holds it), for up to SECONDS; returns that screen. </summary>
+    public string ShowUntil(string text, bool present = true, double seconds = 10)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        string screen = Show();
+        while (screen.Contains(text) != present)
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) Assert.Fail((present ? "The screen never showed '" : "The screen kept showing '") + text + "':\n" + screen);
+            Thread.Sleep(200);
+            screen = Show();
+        }
+        return screen;
     }
 
     /// <summary> Closes the input, as closing the window does, and waits for the program to end. </summary>

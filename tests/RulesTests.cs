@@ -1,5 +1,4 @@
 // Rules the firmware and software update jobs rest on, called directly: the firmware order and the release tags.
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -9,9 +8,7 @@ public class RulesTests
 {
     static SC_FirmwareOrder_Device Repository(string branch)
     {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "SenseCom.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-        return SC_FirmwareOrder_Device.ParseJSONString(File.ReadAllText(Path.Combine(dir, "stubs", "firmware-repo", branch, "FirmwareUpdates.json")));
+        return SC_FirmwareOrder_Device.ParseJSONString(File.ReadAllText(Path.Combine(Player.Repo, "stubs", "firmware-repo", branch, "FirmwareUpdates.json")));
     }
 
     [Fact]

@@ -1,29 +1,12 @@
 // Tests of software updates: the release check, the update popup, the SoftwareUpdate screen and the updater, against the release-server stand-in.
-using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
 public class SoftwareUpdateTests
 {
-    static readonly string Repo = FindRepo(AppContext.BaseDirectory);
-    static readonly string Build = Path.Combine(Repo, "build", "SenseCom");
+    static readonly string Build = Path.Combine(Player.Repo, "build", "SenseCom");
     const string MenuBubble = "\n  updatesBubbleElement\n    Image: Image UpdateBubble", SettingsBubble = "\n    updatesBubbleElement\n      Image: Image UpdateBubble";
-
-    static string FindRepo(string dir) { return File.Exists(Path.Combine(dir, "SenseCom.slnx")) ? dir : FindRepo(Path.GetDirectoryName(dir)); }
-
-    static int FreePort()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
-    static ReleaseServer Server() { return new ReleaseServer(FreePort(), Path.Combine(Repo, "stubs", "releases"), Build); }
 
     /// <summary> A run in a copy of the install folder (WorkDir), with its release host at URL. </summary>
     static Player Install(string url)
@@ -55,19 +38,6 @@ public class SoftwareUpdateTests
         p.WaitFor("scene SenseCom_Base");
     }
 
-    /// <summary> Shows the screen until it holds TEXT: the release check runs in the background. </summary>
-    static string ShowWhen(Player p, string text)
-    {
-        string screen = p.Show();
-        for (int i = 0; i < 50 && !screen.Contains(text); i++)
-        {
-            Thread.Sleep(200);
-            screen = p.Show();
-        }
-        Assert.Contains(text, screen);
-        return screen;
-    }
-
     static void OpenSettings(Player p)
     {
         p.Send("click menuButton");
@@ -78,10 +48,10 @@ public class SoftwareUpdateTests
     [Fact]
     public void UpdateShowsInMenuSettingsAndPopup_SnoozeHides_DontRemindStaysAway()
     {
-        using ReleaseServer server = Server();
+        using ReleaseServer server = Player.Server();
         using Player p = Install(server.Url);
         StartSenseCom(p);
-        Assert.Contains(MenuBubble, ShowWhen(p, "A new version of SenseCom is available."));
+        Assert.Contains(MenuBubble, p.ShowUntil("A new version of SenseCom is available."));
         p.Send("click dismissBtn");
         OpenSettings(p);
         string screen = p.Show();
@@ -91,27 +61,27 @@ public class SoftwareUpdateTests
         p.Quit();
 
         StartSenseCom(p);
-        ShowWhen(p, "noRemindBtn");
+        p.ShowUntil("noRemindBtn");
         p.Send("click noRemindBtn");
         p.Send("click confirmNoRemindBtn");
         p.Quit();
         Assert.Contains("\"dismissedVersion\": \"v1.9.2\"", File.ReadAllText(Path.Combine(p.ZenroZa, "Cache", "SenseComVars.ini")));
 
         StartSenseCom(p);
-        Assert.DoesNotContain("swPopup", ShowWhen(p, MenuBubble));
+        Assert.DoesNotContain("swPopup", p.ShowUntil(MenuBubble));
         p.Quit();
     }
 
     [Fact]
     public void SoftwareUpdateScreenInstallsAChosenReleaseThroughTheUpdater()
     {
-        using ReleaseServer server = Server();
+        using ReleaseServer server = Player.Server();
         using Player p = Install(server.Url);
         StartSenseCom(p);
-        ShowWhen(p, MenuBubble);
+        p.ShowUntil(MenuBubble);
         OpenSettings(p);
         p.Send("click softwareUpdateBtn");
-        string screen = ShowWhen(p, "releaseTextElement: Text \"A new SenseCom update is available:\\nSenseCom v1.9.2\"");
+        string screen = p.ShowUntil("releaseTextElement: Text \"A new SenseCom update is available:\\nSenseCom v1.9.2\"");
         Assert.Contains("installBtn: Button", screen);
         p.Send("click specificBtn");
         p.Send("set versionDropDown SenseCom v1.9.1");
@@ -126,17 +96,17 @@ public class SoftwareUpdateTests
     [Fact]
     public void UpdaterReplacesTheInstallKeepsUpdateAndRelaunchesSenseComUpToDate()
     {
-        using ReleaseServer server = Server();
+        using ReleaseServer server = Player.Server();
         using Player p = Install(server.Url);
         File.WriteAllText(Path.Combine(p.WorkDir, "update", "kept.txt"), "");
         StartSenseCom(p);
-        ShowWhen(p, "swPopup");
+        p.ShowUntil("swPopup");
         p.Send("click swPopup/installBtn");
         WaitForRelaunch(p);
         OpenSettings(p);
-        Assert.Contains("swVersionText: Text \"1.9.2\"", ShowWhen(p, "softwareUpdateBtn: Button\n"));
+        Assert.Contains("swVersionText: Text \"1.9.2\"", p.ShowUntil("softwareUpdateBtn: Button\n"));
         p.Send("click softwareUpdateBtn");
-        ShowWhen(p, "You are running the latest SenseCom version:\\nSenseCom v1.9.2");
+        p.ShowUntil("You are running the latest SenseCom version:\\nSenseCom v1.9.2");
         p.Send("click backBtn");
         p.Send("wait 0.3");
         string screen = p.Show();
@@ -152,14 +122,14 @@ public class SoftwareUpdateTests
     [Fact]
     public void WithABranchChosenInSettingsTheUpdaterInstallsItsArchive()
     {
-        using ReleaseServer server = Server();
+        using ReleaseServer server = Player.Server();
         using Player p = Install(server.Url);
         StartSenseCom(p);
-        ShowWhen(p, MenuBubble);
+        p.ShowUntil(MenuBubble);
         OpenSettings(p);
         p.Send("set branchDropDown beta");
         p.Send("click softwareUpdateBtn");
-        ShowWhen(p, "A new SenseCom update is available:\\nbeta v1.10.0");
+        p.ShowUntil("A new SenseCom update is available:\\nbeta v1.10.0");
         p.Send("click installBtn");
         string log = p.WaitFor("Thank you for updating", 30);
         Assert.Contains("Parsed mode = 1, tag = \"\"", log);
@@ -172,7 +142,7 @@ public class SoftwareUpdateTests
     [Fact]
     public void WithTheServerDownChecksFailQuietlyAndTheUpdaterCannotDownload()
     {
-        using Player p = Install("http://127.0.0.1:" + FreePort() + "/");
+        using Player p = Install("http://127.0.0.1:" + Player.FreePort() + "/");
         StartSenseCom(p).WaitFor("[Error] Error retireving branches: Cannot connect to destination host");
         string screen = p.Show();
         Assert.DoesNotContain("swPopup", screen);

@@ -1,7 +1,5 @@
 // Tests of the troubleshooting screens for connections, Nova and Nova 2, reached from the main window as a user does.
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Xunit;
 
 public class TroubleshootTests
@@ -17,18 +15,7 @@ public class TroubleshootTests
     static string Devices(params string[] devices) { return "{\"devices\":[" + string.Join(",", devices) + "]}"; }
 
     /// <summary> The screen, once it holds TEXT. </summary>
-    static string Screen(Player p, string text)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        string screen = p.Show();
-        while (!screen.Contains(text) && clock.Elapsed.TotalSeconds < 15)
-        {
-            Thread.Sleep(100);
-            screen = p.Show();
-        }
-        Assert.Contains(text, screen);
-        return screen;
-    }
+    static string Screen(Player p, string text) { return p.ShowUntil(text, seconds: 15); }
 
     /// <summary> Generate Report on the last step: the file manager shows the report of ID, which is returned. </summary>
     static string Report(Player p, string id)
