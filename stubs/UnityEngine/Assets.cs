@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: assets (Sprite, TextAsset, Material), renderers, Resources.Load, JsonUtility and the Inspector attributes.
+// Stand-in for the Unity engine: assets (Sprite, Material), renderers, Resources.Load, JsonUtility and the Inspector attributes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,39 +12,20 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    public abstract class PropertyAttribute : Attribute { }
-
-    public sealed class HeaderAttribute : PropertyAttribute
+    public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    /// <summary> AddComponent adds the required components first. </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        internal readonly Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RangeAttribute(float min, float max) { }
     }
 
     /// <summary> A placeholder image: it has a name and nothing to draw. </summary>
     public class Sprite : Object
     {
         public Sprite(string name) { this.name = name; }
-    }
-
-    public class TextAsset : Object
-    {
-        public TextAsset(string text) { this.text = text; }
-        public string text { get; }
-        public override string ToString() { return text; }
     }
 
     public class Material : Object
@@ -69,29 +50,21 @@ namespace UnityEngine
         public string text { get; set; } = "";
     }
 
-    /// <summary> Loads placeholder assets from &lt;dataPath&gt;/Resources/&lt;path&gt;.&lt;extension&gt;; null when missing. </summary>
+    /// <summary> Loads placeholder images from &lt;dataPath&gt;/Resources/&lt;path&gt;.&lt;image extension&gt; as Sprites; null when missing. </summary>
     public static class Resources
     {
         static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
         static readonly string[] s_Images = { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".bmp", ".gif" };
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static T Load<T>(string path) where T : Object
         {
             string dir = Path.Combine(Engine.DataPath, "Resources", Path.GetDirectoryName(path) ?? ""), stem = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
             foreach (string file in Directory.GetFiles(dir, stem + ".*"))
             {
-                if (Path.GetFileNameWithoutExtension(file) != stem || file.EndsWith(".meta")) continue;
-                if (!s_Loaded.TryGetValue(file, out Object asset))
-                {
-                    bool image = Array.IndexOf(s_Images, Path.GetExtension(file).ToLowerInvariant()) >= 0;
-                    asset = image ? new Sprite(stem) : new TextAsset(File.ReadAllText(file)) { name = stem };
-                    s_Loaded[file] = asset;
-                }
-                if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
+                if (Path.GetFileNameWithoutExtension(file) != stem || Array.IndexOf(s_Images, Path.GetExtension(file).ToLowerInvariant()) < 0) continue;
+                if (!s_Loaded.TryGetValue(file, out Object asset)) s_Loaded[file] = asset = new Sprite(stem);
+                if (asset is T found) return found;
             }
             return null;
         }
@@ -132,23 +105,16 @@ namespace UnityEngine
             return json;
         }
 
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            object obj = Activator.CreateInstance(type, true);
-            FromJsonOverwrite(json, obj);
-            return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
+            if (string.IsNullOrEmpty(json)) return default(T);
+            object obj = Activator.CreateInstance(typeof(T), true);
             JToken token;
             try { token = JToken.Parse(json); }
             catch (JsonException) { throw new ArgumentException("JSON parse error: Invalid value."); }
             if (!(token is JObject)) throw new ArgumentException("JSON must represent an object type.");
-            Read(token, objectToOverwrite.GetType(), objectToOverwrite);
+            Read(token, typeof(T), obj);
+            return (T)obj;
         }
 
         static object Read(JToken token, Type type, object existing)

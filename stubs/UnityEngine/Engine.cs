@@ -21,19 +21,17 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
         internal static readonly List<Behaviour> s_Behaviours = new List<Behaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, float>> s_ToDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_ToDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
-        internal static HashSet<KeyCode> s_KeysPressed = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> s_KeysPressed = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>();
         internal static SceneManagement.Scene s_ActiveScene;
         static string s_SceneToLoad;
         static bool s_QuitRequested;
         internal static bool s_QuitCancelled;
         static int s_Deferring;
 
-        public static void LoadFirstScene(string name)
-        {
-            if (ValidScene(name)) LoadNow(name);
-        }
+        /// <summary> The first scene, from the build list (the host has checked the name). </summary>
+        public static void LoadFirstScene(string name) { LoadNow(name); }
 
         public static void PressKey(KeyCode key) { s_KeysPressed.Add(key); }
 
@@ -50,7 +48,6 @@ namespace UnityEngine
         {
             if (HasQuit) return;
             Time.NextFrame();
-            s_KeysUp = s_KeysDown;
             s_KeysDown = s_KeysPressed;
             s_KeysPressed = new HashSet<KeyCode>();
 
@@ -68,9 +65,8 @@ namespace UnityEngine
             while (started);
 
             Broadcast("Update");
-            RunCoroutines(false);
+            RunCoroutines();
             Broadcast("LateUpdate");
-            RunCoroutines(true);
             EndOfFrame();
         }
 
@@ -82,12 +78,9 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
-            foreach (KeyValuePair<Object, float> d in s_ToDestroy.ToArray())
-                if (d.Value <= Time.time)
-                {
-                    s_ToDestroy.Remove(d);
-                    DestroyNow(d.Key);
-                }
+            Object[] destroyed = s_ToDestroy.ToArray();
+            s_ToDestroy.Clear();
+            foreach (Object obj in destroyed) DestroyNow(obj);
             if (s_SceneToLoad != null)
             {
                 string name = s_SceneToLoad;
@@ -113,18 +106,15 @@ namespace UnityEngine
 
         // ---- scenes
 
-        internal static bool ValidScene(string name)
+        internal static void RequestScene(string name)
         {
-            if (Array.IndexOf(BuildScenes, name) >= 0) return true;
-            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-            return false;
+            if (Array.IndexOf(BuildScenes, name) >= 0) s_SceneToLoad = name;
+            else Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
         }
-
-        internal static void RequestScene(string name) { if (ValidScene(name)) s_SceneToLoad = name; }
 
         static void LoadNow(string name)
         {
-            s_ActiveScene = new SceneManagement.Scene(name, Array.IndexOf(BuildScenes, name));
+            s_ActiveScene = new SceneManagement.Scene(name);
             Time.LevelLoaded();
             s_Deferring++;
             try { SceneBuilder?.Invoke(name); }
@@ -181,7 +171,7 @@ namespace UnityEngine
             else if (!live && b.m_OnEnabled)
             {
                 b.m_OnEnabled = false;
-                if (!active) StopCoroutines(b as MonoBehaviour, null);
+                if (!active) StopCoroutines(b as MonoBehaviour);
                 Send(b, "OnDisable");
             }
         }
@@ -201,9 +191,9 @@ namespace UnityEngine
 
         // ---- destroying
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
-            if (obj) s_ToDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            if (obj) s_ToDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -224,7 +214,7 @@ namespace UnityEngine
                 }
             foreach (Behaviour b in behaviours)
             {
-                StopCoroutines(b as MonoBehaviour, null);
+                StopCoroutines(b as MonoBehaviour);
                 if (b.m_Awoken) Send(b, "OnDestroy");
                 b.m_Destroyed = true;
                 s_Behaviours.Remove(b);
@@ -252,17 +242,10 @@ namespace UnityEngine
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject source = original is Component oc ? oc.gameObject : original as GameObject;
+            GameObject source = original is Component oc ? oc.gameObject : (GameObject)original;
             s_Deferring++;
             try
             {
-                if (source == null)
-                {
-                    Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                    copy.name = original.name + "(Clone)";
-                    CopyFields(original, copy, map);
-                    return copy;
-                }
                 GameObject clone = CloneTree(source, map);
                 clone.name = source.name + "(Clone)";
                 foreach (KeyValuePair<Object, Object> pair in map) CopyFields(pair.Key, pair.Value, map);
@@ -279,7 +262,7 @@ namespace UnityEngine
             map[source] = go;
             foreach (Component c in source.m_Components)
             {
-                Component copy = go.AddComponentInternal(c.GetType());
+                Component copy = go.AddComponent(c.GetType());
                 map[c] = copy;
                 if (c is Behaviour b) ((Behaviour)copy).m_Enabled = b.m_Enabled;
             }
@@ -340,10 +323,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_Coroutines)
-                if (c.m_Owner == owner && (routine == null || c.m_Routine == routine)) c.m_Done = true;
+                if (c.m_Owner == owner) c.m_Done = true;
         }
 
         /// <summary> Runs a coroutine up to its next yield; a yielded IEnumerator runs nested to its end first. </summary>
@@ -378,18 +361,17 @@ namespace UnityEngine
             }
         }
 
-        static void RunCoroutines(bool endOfFrame)
+        static void RunCoroutines()
         {
             foreach (Coroutine c in s_Coroutines.ToArray())
-                if (!c.m_Done && Ready(c, endOfFrame)) Step(c);
+                if (!c.m_Done && Ready(c)) Step(c);
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
 
-        static bool Ready(Coroutine c, bool endOfFrame)
+        static bool Ready(Coroutine c)
         {
             object w = c.m_Wait;
-            if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame || c.m_Frame >= Time.frameCount) return false;
+            if (c.m_Frame >= Time.frameCount) return false;
             if (w is WaitForSeconds) return Time.time >= c.m_Until;
             if (w is Coroutine other) return other.m_Done;
             if (w is AsyncOperation op) return op.isDone;
@@ -402,7 +384,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal int m_Frame;
@@ -412,12 +393,9 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
             m_Stack.Push(routine);
         }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -459,18 +437,9 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_Predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal volatile bool m_Done;
-        internal float m_Progress;
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : m_Progress; } }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone { get { return m_Operation != null && m_Operation.isDone; } }
         public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref m_Received); } }
         public float downloadProgress
@@ -66,12 +65,11 @@ namespace UnityEngine.Networking
                 {
                     using (HttpResponseMessage response = await s_Client.SendAsync(m_Request, HttpCompletionOption.ResponseHeadersRead, m_Cancel.Token))
                     {
-                        responseCode = (long)response.StatusCode;
                         await Receive(await response.Content.ReadAsStreamAsync(m_Cancel.Token), response.Content.Headers.ContentLength ?? -1);
                         if (!response.IsSuccessStatusCode)
                         {
                             result = Result.ProtocolError;
-                            error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                            error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                         }
                     }
                 }
@@ -126,7 +124,6 @@ namespace UnityEngine.Networking
     public abstract class DownloadHandler : IDisposable
     {
         public virtual string text { get { return null; } }
-        public virtual byte[] data { get { return null; } }
 
         internal abstract void Receive(byte[] buffer, int count);
         internal virtual void Complete() { }
@@ -137,8 +134,7 @@ namespace UnityEngine.Networking
     {
         readonly MemoryStream m_Data = new MemoryStream();
 
-        public override byte[] data { get { lock (m_Data) return m_Data.ToArray(); } }
-        public override string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
+        public override string text { get { lock (m_Data) return System.Text.Encoding.UTF8.GetString(m_Data.ToArray()); } }
         internal override void Receive(byte[] buffer, int count) { lock (m_Data) m_Data.Write(buffer, 0, count); }
     }
 

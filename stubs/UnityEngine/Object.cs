@@ -42,10 +42,8 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !Compare(a, b); }
         public static implicit operator bool(Object exists) { return !Compare(exists, null); }
 
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
-        public static void Destroy(Object obj) { Destroy(obj, 0); }
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+        public static void Destroy(Object obj) { Engine.Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -76,8 +74,6 @@ namespace UnityEngine
         internal bool m_DontDestroy;
         internal Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -106,13 +102,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
-        {
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
-            return AddComponentInternal(type);
-        }
-
-        internal Component AddComponentInternal(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -148,22 +137,11 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return m_Components.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
             Collect(found, includeInactive);
-            return found.ToArray();
+            return found.Count > 0 ? found[0] : default(T);
         }
 
         void Collect<T>(List<T> found, bool includeInactive)
@@ -182,10 +160,7 @@ namespace UnityEngine
         public Transform transform { get { return m_GameObject.transform; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
     }
 
     /// <summary> A component that can be enabled; Unity's messages go to the live ones. </summary>
@@ -212,8 +187,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
     }
 
     public class ScriptableObject : Object
@@ -229,8 +202,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary> Unity's serialization rules: which fields are saved, copied by Instantiate and written by JsonUtility. </summary>
-    internal static class Serialization
+    /// <summary> Unity's serialization rules: which fields are saved, copied by Instantiate, written by JsonUtility and shown by the Inspector (the host fills them). </summary>
+    public static class Serialization
     {
         public static List<FieldInfo> Fields(Type type)
         {

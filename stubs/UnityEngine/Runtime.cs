@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
         public static float timeSinceLevelLoad { get { return time - s_LevelLoaded; } }
@@ -21,9 +20,8 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             float now = realtimeSinceStartup;
-            unscaledDeltaTime = now - s_LastFrame;
+            deltaTime = Math.Min(now - s_LastFrame, 1f / 3); // Unity's maximumDeltaTime
             s_LastFrame = now;
-            deltaTime = Math.Min(unscaledDeltaTime, 1f / 3); // Unity's maximumDeltaTime
             time += deltaTime;
             frameCount++;
         }
@@ -34,8 +32,6 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) { return Engine.s_KeysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return Engine.s_KeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return Engine.s_KeysUp.Contains(key); }
     }
 
     /// <summary> Unity's key codes, with Unity's numbers (letters are lower-case ASCII). </summary>
@@ -91,8 +87,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height;
-        public int refreshRate;
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
     /// <summary> The player window: sized by SetResolution; currentResolution is this machine's monitor. </summary>
@@ -102,13 +96,11 @@ namespace UnityEngine
 
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
-        public static bool fullScreen { get; set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
 
         public static Resolution currentResolution
@@ -123,7 +115,7 @@ namespace UnityEngine
         /// <summary> The first connected display's preferred mode from /sys/class/drm, else 1920x1080. </summary>
         static Resolution Monitor()
         {
-            Resolution r = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+            Resolution r = new Resolution { width = 1920, height = 1080 };
             try
             {
                 foreach (string dir in Directory.GetDirectories("/sys/class/drm"))
@@ -212,14 +204,8 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
-        {
-            this.name = name;
-            this.buildIndex = buildIndex;
-        }
-
+        internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public int buildIndex { get; }
     }
 
     /// <summary> Scene loads happen at the end of the frame; only scenes of the build list can be loaded. </summary>

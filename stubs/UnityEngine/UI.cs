@@ -6,36 +6,29 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.UI
 {
-    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
     }
 
-    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
@@ -65,19 +58,8 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
         [SerializeField] bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn { get { return m_IsOn; } set { Set(value); } }
-
-        void Set(bool value)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            onValueChanged.Invoke(m_IsOn);
-        }
+        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -111,46 +93,19 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
         [SerializeField] float m_Value;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (v == m_Value) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
-            }
-        }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class InputField : Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public string text { get { return m_Text; } set { Set(value); } }
-
-        void Set(string input)
-        {
-            input = input ?? "";
-            if (input == m_Text) return;
-            m_Text = input;
-            m_OnValueChanged.Invoke(m_Text);
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     public class Dropdown : Selectable
