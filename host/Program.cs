@@ -15,8 +15,6 @@ public static class Program
         int at = Array.LastIndexOf(args, "--scene");
         string scene = at >= 0 && at + 1 < args.Length ? args[at + 1] : "SenseCom_Base";
 
-        Engine.DataPath = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-        Engine.TemporaryCachePath = Path.Combine(Path.GetTempPath(), "SenseCom");
         Engine.Version = ReadVersion();
         Scenes.Register();
         if (Array.IndexOf(Engine.BuildScenes, scene) < 0)

@@ -17,13 +17,7 @@ public static class SceneKit
     /// </summary>
     public static T Make<T>(string name = null, Transform parent = null, Func<string, object> fields = null) where T : Component
     {
-        return (T)Make(typeof(T), name, parent, fields);
-    }
-
-    public static Component Make(Type type, string name = null, Transform parent = null, Func<string, object> fields = null)
-    {
-        GameObject go = UIObject(name ?? type.Name, parent);
-        Component c = go.AddComponent(type);
+        T c = UIObject(name ?? typeof(T).Name, parent).AddComponent<T>();
         Fill(c, fields);
         return c;
     }
@@ -67,9 +61,9 @@ public static class SceneKit
 
     static void Fill(Component owner, Func<string, object> ask, string path, List<Component> chain)
     {
-        foreach (FieldInfo f in SerializedFields(owner.GetType()))
+        foreach (FieldInfo f in Serialization.Fields(owner.GetType()))
         {
-            Type type = f.FieldType, item = ItemType(type);
+            Type type = f.FieldType, item = Serialization.ElementType(type);
             if (!typeof(Object).IsAssignableFrom(item ?? type)) continue;
             object now = f.GetValue(owner);
             if (now is Object o ? o != null : now is ICollection list && list.Count > 0) continue;
@@ -122,21 +116,5 @@ public static class SceneKit
         GameObject go = value as GameObject ?? (value as Component)?.gameObject;
         if (go != null) return type == typeof(GameObject) ? go : go.GetComponent(type);
         return value;
-    }
-
-    static Type ItemType(Type t)
-    {
-        if (t.IsArray) return t.GetElementType();
-        return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-    }
-
-    /// <summary> The fields Unity's Inspector shows, base class first, of the script's own classes (not the engine's). </summary>
-    static List<FieldInfo> SerializedFields(Type type)
-    {
-        List<FieldInfo> fields = new List<FieldInfo>();
-        for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-            fields.InsertRange(0, Array.FindAll(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
-                f => !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false)));
-        return fields;
     }
 }

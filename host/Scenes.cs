@@ -25,12 +25,6 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.BuildScenes = Named.Concat(All.Keys.Where(k => !Named.Contains(k)).OrderBy(k => k, StringComparer.Ordinal)).ToArray();
-        Engine.SceneBuilder = Build;
-    }
-
-    public static void Build(string name)
-    {
-        if (All.TryGetValue(name, out Action build)) build();
-        else Console.WriteLine("[Host] scene " + name + " has nothing built yet");
+        Engine.SceneBuilder = name => All[name]();
     }
 }
