@@ -65,8 +65,9 @@ namespace UnityEngine
             while (started);
 
             Broadcast("Update");
-            RunCoroutines();
+            RunCoroutines(false);
             Broadcast("LateUpdate");
+            RunCoroutines(true);
             EndOfFrame();
         }
 
@@ -361,17 +362,18 @@ namespace UnityEngine
             }
         }
 
-        static void RunCoroutines()
+        static void RunCoroutines(bool endOfFrame)
         {
             foreach (Coroutine c in s_Coroutines.ToArray())
-                if (!c.m_Done && Ready(c)) Step(c);
+                if (!c.m_Done && Ready(c, endOfFrame)) Step(c);
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
 
-        static bool Ready(Coroutine c)
+        static bool Ready(Coroutine c, bool endOfFrame)
         {
             object w = c.m_Wait;
-            if (c.m_Frame >= Time.frameCount) return false;
+            if (w is WaitForEndOfFrame) return endOfFrame;
+            if (endOfFrame || c.m_Frame >= Time.frameCount) return false;
             if (w is WaitForSeconds) return Time.time >= c.m_Until;
             if (w is Coroutine other) return other.m_Done;
             if (w is AsyncOperation op) return op.isDone;
@@ -396,6 +398,8 @@ namespace UnityEngine
             m_Stack.Push(routine);
         }
     }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -435,6 +439,13 @@ namespace UnityEngine
         readonly Func<bool> m_Predicate;
         public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting { get { return !m_Predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> m_Predicate;
+        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
+        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction
