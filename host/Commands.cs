@@ -15,7 +15,7 @@ public static class Commands
     {
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#")) return 0;
-        string command = Word(ref line), name = Word(ref line), value = line;
+        string command = Word(ref line), rest = line, name = Word(ref line), value = line;
         try
         {
             switch (command)
@@ -31,10 +31,10 @@ public static class Commands
                     if (Enum.TryParse(name, true, out KeyCode key) && Enum.IsDefined(key)) Engine.PressKey(key);
                     else Console.WriteLine("[Host] unknown key " + name);
                     break;
-                case "click": Click(name, PointerEventData.InputButton.Left); break;
-                case "rightclick": Click(name, PointerEventData.InputButton.Right); break;
-                case "hover": Hover(name, true); break;
-                case "unhover": Hover(name, false); break;
+                case "click": Click(rest, PointerEventData.InputButton.Left); break;
+                case "rightclick": Click(rest, PointerEventData.InputButton.Right); break;
+                case "hover": Hover(rest, true); break;
+                case "unhover": Hover(rest, false); break;
                 case "type": Type(name, value); break;
                 case "set": Set(name, value); break;
                 default: Console.WriteLine("[Host] unknown command " + command); break;
@@ -113,31 +113,43 @@ public static class Commands
 
     // ---- finding objects
 
-    /// <summary> The first active object, in tree order, whose path ends with NAME ("a/b/c" or just "c"). </summary>
+    /// <summary> The first active object, in tree order, whose path ends with NAME ("a/b/c" or just "c").
+    /// A part "b#N" picks the N-th of the objects named b that the path fits, in the order show lists them. </summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
-        foreach (GameObject root in Engine.RootObjects())
+        int nth = 1, at = path.Length - 1;
+        for (int i = 0; i < path.Length; i++)
         {
-            GameObject hit = Find(root.transform, path);
-            if (hit != null) return hit;
+            int hash = path[i].LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path[i].Substring(hash + 1), out int n))
+            {
+                path[i] = path[i].Substring(0, hash);
+                nth = n;
+                at = i;
+            }
+        }
+        List<GameObject> hits = new List<GameObject>();
+        foreach (GameObject root in Engine.RootObjects()) Find(root.transform, path, hits);
+        List<Transform> picked = new List<Transform>();
+        foreach (GameObject hit in hits)
+        {
+            Transform t = hit.transform;
+            for (int i = path.Length - 1; i > at; i--) t = t.parent;
+            if (!picked.Contains(t)) picked.Add(t);
+            if (picked.Count == nth) return hit;
         }
         Console.WriteLine("[Host] no active object " + name);
         return null;
     }
 
-    static GameObject Find(Transform t, string[] path)
+    static void Find(Transform t, string[] path, List<GameObject> hits)
     {
-        if (!t.gameObject.activeInHierarchy) return null;
+        if (!t.gameObject.activeInHierarchy) return;
         Transform up = t;
         for (int i = path.Length - 1; i >= 0 && up != null && up.name == path[i]; i--, up = up.parent)
-            if (i == 0) return t.gameObject;
-        foreach (Transform child in t)
-        {
-            GameObject hit = Find(child, path);
-            if (hit != null) return hit;
-        }
-        return null;
+            if (i == 0) hits.Add(t.gameObject);
+        foreach (Transform child in t) Find(child, path, hits);
     }
 
     // ---- pointer events, as Unity's EventSystem sends them

@@ -12,39 +12,39 @@ public class BlePairingTests
     [Fact]
     public void PairsANearbyGloveFromTheMainWindowAndKeepsItAfterARestart()
     {
-        using Player p = new Player(Devices(Nearby("NOVA-2-L-0002", "Nova 2 Glove L-0002")));
+        using Player p = new Player(Devices(Nearby("NOVA-2-L-0002", "Nova 2 Glove L-0002"), Nearby("NOVA-2-L-0003", "Nova 2 Glove L-0003")));
         p.Start("SenseCom_Base");
         p.ShowUntil("goPairButton");
         p.Send("click goPairButton");
-        p.ShowUntil("textElement: Text \"Nova 2 Glove L-0002\"");
+        p.ShowUntil("textElement: Text \"Nova 2 Glove L-0003\"");
 
-        p.Send("click itemButton");
-        Assert.Contains("Are you sure you want to pair with Nova 2 Glove L-0002?", p.Show());
+        p.Send("click nearbyDeviceTemplate(Clone)#2/itemButton");
+        Assert.Contains("Are you sure you want to pair with Nova 2 Glove L-0003?", p.Show());
         p.Send("click cancelButtonElement").WaitFor("Called Cancel");
         Assert.False(File.Exists(Path.Combine(p.ZenroZa, "PairedDevices.json")));
 
-        p.Send("click itemButton");
-        p.Send("click confirmButtonElement").WaitFor("[SGConnect] registered BLE glove Nova 2 Glove L-0002");
+        p.Send("click nearbyDeviceTemplate(Clone)#2/itemButton");
+        p.Send("click confirmButtonElement").WaitFor("[SGConnect] registered BLE glove Nova 2 Glove L-0003");
         string screen = p.ShowUntil("ConnectionTextElement: Text \"Connected\"");
-        Assert.DoesNotContain("nearbyDeviceTemplate(Clone)", screen);
+        Assert.Contains("nearbyDeviceTemplate(Clone)\n          textElement: Text \"Nova 2 Glove L-0002\"", screen);
         string file = File.ReadAllText(Path.Combine(p.ZenroZa, "PairedDevices.json"));
-        Assert.Contains("\"Localname\": \"Nova 2 Glove L-0002\"", file);
+        Assert.Contains("\"Localname\": \"Nova 2 Glove L-0003\"", file);
         Assert.Contains("\"ConnectionType\": \"BLE\"", file);
 
         p.Send("click backBtn");
-        p.ShowUntil("deviceText: Text \"NOVA-2-L-0002\"");
+        p.ShowUntil("deviceText: Text \"NOVA-2-L-0003\"");
         p.Quit();
 
-        p.Start("SenseCom_Base").WaitFor("[SGConnect] registered BLE glove Nova 2 Glove L-0002");
-        p.ShowUntil("deviceText: Text \"NOVA-2-L-0002\"");
+        p.Start("SenseCom_Base").WaitFor("[SGConnect] registered BLE glove Nova 2 Glove L-0003");
+        p.ShowUntil("deviceText: Text \"NOVA-2-L-0003\"");
         p.Send("click blePairButton");
         p.ShowUntil("ConnectionTextElement: Text \"Connected\"");
-        p.Send("click UnpairButton");
-        Assert.Contains("Are you sure you want to un-pair Nova 2 Glove L-0002?", p.Show());
-        p.Send("click confirmButtonElement").WaitFor("[SGConnect] unregistered BLE glove Nova 2 Glove L-0002");
-        screen = p.ShowUntil("nearbyDeviceTemplate(Clone)");
+        p.Send("click Nova 2 Glove L-0003/UnpairButton");
+        Assert.Contains("Are you sure you want to un-pair Nova 2 Glove L-0003?", p.Show());
+        p.Send("click confirmButtonElement").WaitFor("[SGConnect] unregistered BLE glove Nova 2 Glove L-0003");
+        screen = p.ShowUntil("textElement: Text \"Nova 2 Glove L-0003\"");
         Assert.DoesNotContain("UnpairButton", screen);
-        Assert.DoesNotContain("Nova 2 Glove L-0002", File.ReadAllText(Path.Combine(p.ZenroZa, "PairedDevices.json")));
+        Assert.DoesNotContain("Nova 2 Glove L-0003", File.ReadAllText(Path.Combine(p.ZenroZa, "PairedDevices.json")));
         Assert.DoesNotContain("[Exception]", p.Quit());
     }
 

@@ -130,10 +130,14 @@ public class SoftwareUpdateTests
         p.Send("set branchDropDown beta");
         p.Send("click softwareUpdateBtn");
         p.ShowUntil("A new SenseCom update is available:\\nbeta v1.10.0");
-        p.Send("click installBtn");
-        string log = p.WaitFor("Thank you for updating", 30);
-        Assert.Contains("Parsed mode = 1, tag = \"\"", log);
-        Assert.Contains("/Gartatix/SenseCom/archive/refs/heads/beta.zip", log);
+        p.Quit();
+
+        StartSenseCom(p);
+        p.ShowUntil("swPopup");
+        p.Send("click swPopup/installBtn");
+        WaitForRelaunch(p);
+        Assert.Contains("Parsed mode = 1, tag = \"\"", p.Output);
+        Assert.Contains("/Gartatix/SenseCom/archive/refs/heads/beta.zip", p.Output);
         p.Quit();
         Assert.Matches("\"senseComVersion\": \"1.10.0\",\\s*\"branchName\": \"beta\"", Read(p, "versionInfo.txt"));
         Assert.Equal("1.10.0", Read(p, "SenseCom_Data/version.txt"));

@@ -79,7 +79,7 @@ public class SC_NotifySoftwareUpdate : MonoBehaviour
 
     void InstallBtnPressed()
     {
-        SC_SoftwareInstallation.LaunchExecutable(SC_AutoUpdater.GetExePath(), 0, "", SC_IniVars.SenseComSoftwareBranch);
+        SC_SoftwareInstallation.LaunchExecutable(SC_AutoUpdater.GetExePath(), (int)SC_VersionInfo.SenseComUpdateMode(), "", SC_IniVars.SenseComSoftwareBranch);
         shutDownOverlay.SetActive(true);
         StartCoroutine(QuitInOneFrame());
     }
