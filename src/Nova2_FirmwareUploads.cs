@@ -228,6 +228,7 @@ public class SC_Nova2_FirmwareUploads : MonoBehaviour
                 else
                 {
                     Debug.LogError("Could not load file!");
+                    InstructionText = "Could not download the latest firmware version. Make sure you are connected to the internet, and try again.";
                 }
             }
             else if (currStatus == FWUploadStatus.UploadInProgress)
@@ -245,11 +246,11 @@ public class SC_Nova2_FirmwareUploads : MonoBehaviour
                 DebugText = "Calling upload function: Result = " + (int)fwCode + " : " + fwCode.ToString();
                 if (fwCode != FirmwareCodes.FW_OK)
                 {
+                    GoToState(FWUploadStatus.ErrorOccured); // first, so the texts below say what this call returned
                     InstructionText = "Error attempting to upload " + fwFileLocation + " to " + uploadTo.GetDeviceID() + ":" +
                                             "\nError Code " + ((int)fwCode).ToString() + " : " + fwCode.ToString() +
                                             "\nPlease exit back to the main menu, and try again...";
                     this.DebugText = "Error occured while uploading: Result = " + (int)fwCode + " : " + fwCode.ToString();
-                    GoToState(FWUploadStatus.ErrorOccured);
                 }
                 else
                 {

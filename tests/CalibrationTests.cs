@@ -125,6 +125,20 @@ public class CalibrationTests
     }
 
     [Fact]
+    public void DK1CalibrationLowersTheStandardsOfAStableHandWhileTheOtherMoves()
+    {
+        float[] open = { 0, 0 }, nearlyBent = { 0, 1.03f }; // fingers just short of the thumbs-up range
+        string left = DK1("left", open, nearlyBent, nearlyBent, nearlyBent, nearlyBent);
+        using Player p = new Player(Devices(left, DK1("right", open)));
+        p.Start("SC_ZenroZaCal");
+        p.WaitFor("lets get started");
+        for (int i = 0; i < 150 && !p.Output.Contains("[Log] Found a pose for ThumbsUp"); i++, Thread.Sleep(50))
+            p.Devices(Devices(left, DK1("right", open, new[] { 0, i % 2 * 0.3f }))); // the right index never holds still
+        Assert.Contains("[Log] Found a pose for ThumbsUp", p.Output); // the left hand, once stable long enough to lower its standards
+        p.Quit();
+    }
+
+    [Fact]
     public void DK1CalibrationRunsWithOnlyALeftGlove()
     {
         using Player p = new Player(Devices(DK1("left")));

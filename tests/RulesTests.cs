@@ -1,4 +1,4 @@
-// Rules the firmware and software update jobs rest on, called directly: the firmware order and the release tags.
+// Rules the firmware and software update jobs rest on, called directly: the firmware order, the release tags and reading JSON files.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -40,6 +40,15 @@ public class RulesTests
             Assert.True(entry.SupportedInCurrentSenseComVersion());
         }
         finally { Engine.Version = version; }
+    }
+
+    [Fact]
+    public void JsonFilesKeepTheSpacesInsideTheirValues()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "{\n    \"VersionName\": \"v2.2.0\",\n\t\"FilePath\": \"Nova 2 fw.bin\"\n}");
+        try { Assert.Equal("Nova 2 fw.bin", Newtonsoft.Json.Linq.JObject.Parse(SC_Util.LoadJSONFromFile(file))["FilePath"].ToString()); }
+        finally { File.Delete(file); }
     }
 
     [Fact]

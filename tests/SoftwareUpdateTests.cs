@@ -1,5 +1,6 @@
 // Tests of software updates: the release check, the update popup, the SoftwareUpdate screen and the updater, against the release-server stand-in.
 using System.IO;
+using System.IO.Compression;
 using System.Threading;
 using Xunit;
 
@@ -86,6 +87,12 @@ public class SoftwareUpdateTests
         p.Send("click specificBtn");
         p.Send("set versionDropDown SenseCom v1.9.1");
         Assert.Contains("versionDropDown: Dropdown 1 \"SenseCom v1.9.1\"", p.Show());
+        string updater = Path.Combine(p.WorkDir, "update", "sensecom-update.exe");
+        File.Move(updater, updater + ".away"); // without its updater, SenseCom stays open
+        p.Send("click installSpecificBtn");
+        p.WaitFor("[Error] Executable not found");
+        Assert.Contains("installSpecificBtn: Button", p.Show());
+        File.Move(updater + ".away", updater);
         p.Send("click installSpecificBtn");
         string log = p.WaitFor("to version v1.9.1"); // the updater begins once SenseCom has quit
         Assert.Contains("First time quitting", log);
@@ -144,9 +151,29 @@ public class SoftwareUpdateTests
     }
 
     [Fact]
-    public void WithTheServerDownChecksFailQuietlyAndTheUpdaterCannotDownload()
+    public void ABranchWithoutAVersionFileHasNoReleaseToInstall()
+    {
+        using Player p = Install(null);
+        string releases = Path.Combine(p.Home, "releases");
+        Copy(Path.Combine(Player.Repo, "stubs", "releases"), releases);
+        Directory.CreateDirectory(Path.Combine(releases, "branches", "nightly"));
+        using ReleaseServer server = new ReleaseServer(Player.FreePort(), releases, Build);
+        p.Env["SENSECOM_RELEASE_SERVER"] = server.Url;
+        StartSenseCom(p);
+        p.ShowUntil(MenuBubble);
+        OpenSettings(p);
+        p.Send("set branchDropDown nightly");
+        p.Send("click softwareUpdateBtn");
+        Assert.DoesNotContain("installBtn", p.ShowUntil("No latest release could be dowloaded from nightly"));
+        p.Quit();
+        Assert.DoesNotContain("[Exception]", p.Output);
+    }
+
+    [Fact]
+    public void WithTheServerDownChecksFailQuietlyAndTheUpdaterLeavesTheInstallAsItWas()
     {
         using Player p = Install("http://127.0.0.1:" + Player.FreePort() + "/");
+        File.WriteAllText(Path.Combine(p.WorkDir, "versionInfo.txt"), "broken"); // written again at start
         StartSenseCom(p).WaitFor("[Error] Error retireving branches: Cannot connect to destination host");
         string screen = p.Show();
         Assert.DoesNotContain("swPopup", screen);
@@ -159,5 +186,15 @@ public class SoftwareUpdateTests
         Assert.Contains("instrTxtElement: Text \"Something went wrong while downloading / extracting. Update not applied\"", p.Show());
         p.Quit();
         Assert.Contains("v1.9.0", Read(p, "versionInfo.txt"));
+        Assert.DoesNotContain("[Exception]", p.Output);
+
+        string archives = Path.Combine(p.Home, "host", "Gartatix", "SenseCom", "archive", "refs", "heads"); // a branch archive of another layout
+        Directory.CreateDirectory(archives);
+        using (ZipArchive zip = ZipFile.Open(Path.Combine(archives, "beta.zip"), ZipArchiveMode.Create)) zip.CreateEntry("SenseCom-beta/README.md");
+        p.Env["SENSECOM_RELEASE_SERVER"] = "file://" + Path.Combine(p.Home, "host");
+        p.Start("SenseComUpdater_Standalone", Path.Combine(p.WorkDir, "update", "sensecom-update_Data"), "--mode", "1", "--branch", "beta", "--path", p.WorkDir);
+        p.WaitFor("Update not applied");
+        p.Quit();
+        Assert.True(File.Exists(Path.Combine(p.WorkDir, "SenseCom.exe")));
     }
 }

@@ -39,7 +39,7 @@ public class SC_AnimatedLoadBar : MonoBehaviour
         }
         else
         {
-            theoreticalX = (startingX - commonRectWidth) + (progressValue * (totalRectWidth + commonRectWidth - startingX));
+            theoreticalX = (startingX - commonRectWidth) + (progressValue * (totalRectWidth + commonRectWidth));
             float recordWidth = commonRectWidth;
             float recordX = startingX;
             if(theoreticalX < startingX)

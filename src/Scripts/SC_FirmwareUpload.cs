@@ -177,9 +177,9 @@ public class SC_FirmwareUpload : MonoBehaviour
                 DebugText = "Calling upload function: Result = " + (int)isUploading + " : " + isUploading.ToString();
 
                 if (isUploading != FirmwareCodes.WORKING) {
+                    GoToState(FWUploadStatus.ErrorOccured); // first, so the texts below say what this call returned
                     InstructionText = "Error attempting to upload " + fileName + " to " + uploadTo.GetDeviceID() + ":\nError Code " + (int)isUploading + " : " + isUploading.ToString() + "\nPlease exit back to the main menu, and try again...";
                     DebugText = "Error occured while uploading: Result = " + (int)isUploading + " : " + isUploading.ToString();
-                    GoToState(FWUploadStatus.ErrorOccured);
                 }
                 else {
                     ProgressBarVisible = true;

@@ -79,7 +79,10 @@ public class SC_NotifySoftwareUpdate : MonoBehaviour
 
     void InstallBtnPressed()
     {
-        SC_SoftwareInstallation.LaunchExecutable(SC_AutoUpdater.GetExePath(), (int)SC_VersionInfo.SenseComUpdateMode(), "", SC_IniVars.SenseComSoftwareBranch);
+        if (!SC_SoftwareInstallation.LaunchExecutable(SC_AutoUpdater.GetExePath(), (int)SC_VersionInfo.SenseComUpdateMode(), "", SC_IniVars.SenseComSoftwareBranch))
+        {
+            return; //the updater did not start, so we stay open
+        }
         shutDownOverlay.SetActive(true);
         StartCoroutine(QuitInOneFrame());
     }

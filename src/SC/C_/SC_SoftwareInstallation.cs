@@ -215,7 +215,10 @@ public class SC_SoftwareInstallation : MonoBehaviour
 
     private void LaunchUpdateProcedure(int mode, string releaseTag, string branch)
     {
-        LaunchExecutable(SC_AutoUpdater.GetExePath(), mode, releaseTag, branch);
+        if (!LaunchExecutable(SC_AutoUpdater.GetExePath(), mode, releaseTag, branch))
+        {
+            return; //the updater did not start, so we stay open
+        }
 
         if (installOverLay != null)
         {
@@ -255,7 +258,7 @@ public class SC_SoftwareInstallation : MonoBehaviour
         return System.Text.RegularExpressions.Regex.Replace(escaped, @"(\\+)$", @"$1$1");
     }
 
-    public static void LaunchExecutable(string exePath, int mode, string releaseTag, string branch)
+    public static bool LaunchExecutable(string exePath, int mode, string releaseTag, string branch)
     {
         // Add command-line arguments
         string args = $"--parentPID {System.Diagnostics.Process.GetCurrentProcess().Id}"
@@ -269,7 +272,7 @@ public class SC_SoftwareInstallation : MonoBehaviour
         if (!File.Exists(exePath))
         {
             Debug.LogError("Executable not found: " + exePath);
-            return;
+            return false;
         }
 
         // Set up the process start info
@@ -288,7 +291,9 @@ public class SC_SoftwareInstallation : MonoBehaviour
         catch (Exception ex)
         {
             Debug.LogError("Failed to start process: " + ex.Message);
+            return false;
         }
+        return true;
     }
 
     private void OnEnable()

@@ -133,9 +133,9 @@ public class NovaTS_SpeedTest : NovaTS_ValidateStep
                 }
 
             }
-            this.InstructionText = this.baseInstr + "\n\n" + testGlove.GetDeviceID() + (testGlove.IsConnected() ? " connected to " + testGlove.GetAddress() : " disconnected...")
-                + "\nReceiving " + testGlove.PacketsPerSecondReceived() + " sensor packets / s\nSending " + testGlove.PacketsPerSecondSent() + " sensor packets / s\n\n" + result2show;
         }
+        this.InstructionText = this.baseInstr + "\n\n" + testGlove.GetDeviceID() + (testGlove.IsConnected() ? " connected to " + testGlove.GetAddress() : " disconnected...")
+            + "\nReceiving " + testGlove.PacketsPerSecondReceived() + " sensor packets / s\nSending " + testGlove.PacketsPerSecondSent() + " sensor packets / s\n\n" + result2show;
 
     }
 

@@ -147,7 +147,7 @@ public class NovaTS_FFBTest : NovaTS_ValidateStep {
                 }
             }
         }
-        if (Input.GetKeyDown(this.quickToggleKey))
+        if (this.allowQuickToggles && Input.GetKeyDown(this.quickToggleKey))
         {
             ToggleAll();
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -173,7 +174,7 @@ public class SC_AutoUpdater : MonoBehaviour
         }
 
         // Delete *empty* subdirectories
-        foreach (string dir in Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories))
+        foreach (string dir in Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories).Reverse()) // children before their parents
         {
             try
             {
@@ -354,7 +355,7 @@ public class SC_AutoUpdater : MonoBehaviour
 
         // first, check which is the most recent one available.
         var gitApiUrl = SC_VersionInfo.apiRoot + "repos/Gartatix/SenseCom/releases/latest";
-        UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
+        using UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
 
         // Set a User-Agent to avoid getting rejected by GitHub
         request.SetRequestHeader("User-Agent", "UnityApp");
@@ -407,7 +408,7 @@ public class SC_AutoUpdater : MonoBehaviour
 
 
         var gitApiUrl = SC_VersionInfo.apiRoot + "repos/Gartatix/SenseCom/releases/tags/" + releaseTag;
-        UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
+        using UnityWebRequest request = UnityWebRequest.Get(gitApiUrl);
         // Set a User-Agent to avoid getting rejected by GitHub
         request.SetRequestHeader("User-Agent", "UnityApp");
         yield return request.SendWebRequest();
@@ -525,6 +526,11 @@ public class SC_AutoUpdater : MonoBehaviour
 
         string randomFolder = subdirs[0];
         randomFolder = Path.Combine(randomFolder, Path.Combine("Win", "SenseCom_Win_Latest"));
+        if (!Directory.Exists(randomFolder))
+        {
+            Log("No SenseCom build found at " + randomFolder);
+            yield break;
+        }
 
 
         // Copy contents of the extracted release to destination
@@ -720,6 +726,7 @@ public class SC_AutoUpdater : MonoBehaviour
                     yield return new WaitForSeconds(0.5f);
                 }
                 Log("SenseCom has shut down, let's begin!");
+                parent.Dispose();
 
             }
         }

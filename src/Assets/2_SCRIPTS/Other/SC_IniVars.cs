@@ -38,6 +38,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             autoCal_nova = value;
             SaveIniFile();
         }
@@ -52,6 +53,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             serialEnabled = value;
             SaveIniFile();
         }
@@ -67,6 +69,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             firmwareBeta = value;
             SaveIniFile();
         }
@@ -81,6 +84,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             softwareBranch = value.Length > 0 ? value : "main";
             SaveIniFile();
         }
@@ -95,6 +99,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             lastDismissed = value;
             SaveIniFile();
         }
@@ -109,6 +114,7 @@ public class SC_IniVars
         }
         set
         {
+            CheckLoadIniFile();
             extendCalibration = value;
             SaveIniFile();
         }

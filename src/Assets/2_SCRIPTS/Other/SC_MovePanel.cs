@@ -107,6 +107,7 @@ public class SC_MovePanel : MonoBehaviour
                 {
                     newPos.x = openX;
                     moving = false;
+                    FullyOpened();
                 }
             }
             else
@@ -115,6 +116,7 @@ public class SC_MovePanel : MonoBehaviour
                 {
                     newPos.x = closedX;
                     moving = false;
+                    FullyClosed();
                 }
             }
 

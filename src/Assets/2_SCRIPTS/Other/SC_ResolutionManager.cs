@@ -20,7 +20,7 @@ public class SC_ResolutionManager : MonoBehaviour
 
         public bool SetScreenResolution(int w, int h)
         {
-            if ((Screen.currentResolution.height != h) || (Screen.currentResolution.width != w))
+            if ((Screen.height != h) || (Screen.width != w))
             {
                 int newW = w > 0 ? w : Screen.currentResolution.width;
                 int newH = h > 0 ? h : Screen.currentResolution.height;

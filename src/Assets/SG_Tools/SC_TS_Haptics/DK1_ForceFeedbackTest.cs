@@ -198,7 +198,7 @@ public class DK1_ForceFeedbackTest : SC_TroubleShootStep
 				}
 			}
 		}
-		if (Input.GetKeyDown(quickToggleKey))
+		if (allowQuickToggles && Input.GetKeyDown(quickToggleKey))
 		{
 			ToggleAll();
 		}

@@ -17,7 +17,7 @@ public class Db_LinuxPaths : MonoBehaviour
 	/// <summary>
 	/// Gets the base configuration path on Linux.
 	/// </summary>
-	/// <returns> The value of $XDG_CONFIG_HOME, or $HOME if that is not set, or an empty string if neither is set. </returns>
+	/// <returns> The value of $XDG_CONFIG_HOME, or $HOME/.config if that is not set, or .config if neither is set. </returns>
 	public static string GetLinuxDir()
 	{
 		var home = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -31,6 +31,7 @@ public class Db_LinuxPaths : MonoBehaviour
 			{
 				home = "";
 			}
+			home = Path.Combine(home, ".config");
 		}
 
 		return home;
@@ -38,10 +39,10 @@ public class Db_LinuxPaths : MonoBehaviour
 	}
 	
 	/// <summary> Returns the Linux directory we use as a ZenroZa home folder. </summary>
-	/// <returns> <paramref name="GetLinuxDir"/>/.config/ZenroZa/ </returns>
+	/// <returns> <paramref name="GetLinuxDir"/>/ZenroZa/ </returns>
 	public static string GetHomeDirectory()
 	{
-		return Path.Combine(Path.Combine(GetLinuxDir(), ".config"), "ZenroZa");
+		return Path.Combine(GetLinuxDir(), "ZenroZa");
 	}
 	
 	//------------------------------------------------------------------------------------------------------------------

@@ -101,6 +101,7 @@ public class DK1_VibroTests : DK1_TroubleShootStep_v2
     protected override void OnEnable()
     {
         base.OnEnable();
+        this.allTestBtn.interactable = true; //a full test stops when this panel is closed
 
         this.wristButton.onClick.AddListener(this.TestWristVibration);
         this.allTestBtn.onClick.AddListener(this.FullTest);

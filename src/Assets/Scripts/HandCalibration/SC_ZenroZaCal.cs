@@ -37,6 +37,8 @@ public partial class SC_ZenroZaCal : MonoBehaviour
     public void ResetCalibration()
     {
         this.calibrationStage = CalStage.Initialize;
+        leftCalibration = null; //link the gloves again, with fresh poses
+        rightCalibration = null;
     }
 
     /// <summary> Check if the hand is linked. </summary>
@@ -149,8 +151,8 @@ public partial class SC_ZenroZaCal : MonoBehaviour
         protected static float stableTime = 0.10f;
         protected static float maxDeviation = (float)Math.PI / 72f;
 
-        protected static float stableOverrideTime = -1f;
-        protected static float overrideTimer = 0f;
+        protected float stableOverrideTime = -1f;
+        protected float overrideTimer = 0f;
         protected static float easierValues = (float)Math.PI / 36f;
 
         protected static float easierPinch = 5;

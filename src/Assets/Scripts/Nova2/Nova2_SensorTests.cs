@@ -170,7 +170,7 @@ public class Nova2_SensorTests : Nova2_TroubleshootingStep
 
         public static string SensorHeader()
         {
-            return ("TimeStamp" + delim + "ThumbAbd" + delim + "ThumbFlex" + delim + "IndexFlex" + delim + "MiddleFlex" + delim + "RingFlex");
+            return ("TimeStamp" + delim + "ThumbAbd" + delim + "ThumbFlex" + delim + "IndexProx" + delim + "IndexDist" + delim + "MiddleFlex" + delim + "RingFlex");
         }
 
         /// <summary> Serialize the data contained inside this SensorLog so we can pass it along and save it easily </summary>

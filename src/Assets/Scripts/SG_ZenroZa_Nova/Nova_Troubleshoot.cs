@@ -197,7 +197,7 @@ public class Nova_Troubleshoot : MonoBehaviour {
 
     /// <summary> Go to the previous module/troubleshooting step </summary>
     public void PreviousTest() {
-        if (currentStep > NovaTS_Step.AwaitingInstr) {
+        if (currentStep > NovaTS_Step.InitialInstr) {
             GoTo(currentStep -1);
         }
     }
@@ -258,6 +258,7 @@ public class Nova_Troubleshoot : MonoBehaviour {
         SetupTests();
         if (GetFromMainScene(ref troubleshootGlove)) { 
             Debug.Log("Found " + troubleshootGlove.ToString() + " from troubleshootVars. Let's goooo");
+            activeHand = troubleshootGlove.IsRight() ? rightHand : leftHand;
             GoTo(NovaTS_Step.InitialInstr);
         } else {
             Debug.LogWarning("No Troubleshooting glove available in memory. We'll have to try to connect to the first one we can find, then...");

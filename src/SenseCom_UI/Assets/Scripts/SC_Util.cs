@@ -165,7 +165,7 @@ public class SC_Util : MonoBehaviour
                 string loadedString = lines[0];
                 for (int i = 1; i < lines.Length; i++)
                 {
-                    loadedString += lines[i].Replace(" ", "").Replace("\t", "");
+                    loadedString += lines[i].Trim(); //only the indentation: spaces inside values stay
                 }
                 return loadedString;
             }

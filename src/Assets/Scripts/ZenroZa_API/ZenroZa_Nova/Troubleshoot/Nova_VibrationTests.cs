@@ -72,7 +72,7 @@ public class Nova_VibrationTests : Nova_TroubleShootStep_v2 {
         //should we show the firmware warning?
         int fwVer = this.TestGlove.GetFirmwareVersion();
         int subFw = this.TestGlove.GetSubFirmwareVersion();
-            if( fwVer <= this.newGloveFwVer && subFw < this.newGloveFwSubVer ) {
+            if( fwVer < this.newGloveFwVer || (fwVer == this.newGloveFwVer && subFw < this.newGloveFwSubVer) ) {
             instrTest += "\n\n";
             instrTest += "Your glove is running firmware version v" + fwVer + "." + subFw + ". If you have switched to a newer soft glove version, your thumb- and index finger vibrations might be swapped. We recommend using the original soft glove until we have a foolproof way for you to update your glove's firmware.";
         }

@@ -115,6 +115,7 @@ public class SC_VersionInfo : MonoBehaviour
                 if (versionInfo == null)
                 {
                     error = "Error parsing JSON string ïnto SenseComVersionInfo" + json;
+                    return false;
                 }
             }
             else
@@ -193,7 +194,7 @@ public class SC_VersionInfo : MonoBehaviour
         yield return DownloadBranchInfo();
 
         ValidateSelectedBranch();
-        SuccesfullOnlineCheck = true;
+        SuccesfullOnlineCheck = OfficialVersionsDownloaded || BranchesDownloaded;
         StatusChanged?.Invoke();
 
         if (s_instance != null) { UnityEngine.Object.Destroy(s_instance.gameObject); }
@@ -205,7 +206,7 @@ public class SC_VersionInfo : MonoBehaviour
         // We'll retrieve the latest releases, in case some releases are without the update function
 
         string url = string.Format(apiRoot + "repos/Gartatix/SenseCom/releases?per_page={0}", latestXReleases);
-        UnityWebRequest req = UnityWebRequest.Get(url);
+        using UnityWebRequest req = UnityWebRequest.Get(url);
 
         // Critical: GitHub API requires a User-Agent header
         req.SetRequestHeader("User-Agent", "UnityApp");
@@ -492,7 +493,7 @@ public class SC_VersionInfo : MonoBehaviour
                 if (availableBranches[i].Equals(branchName))
                 {
                     info = latestBranchVersions[i];
-                    return true;
+                    return info != null;
                 }
             }
         }

@@ -136,11 +136,11 @@ public class SC_BluetoothTests : SC_TroubleShootStep
                             "If you are still experiencing issues, ensure that your Bluetooth hardware supports Bluetooth 4.0.";
                 }
             }
-            InstructionText = baseInstr + "\n\n" +
-                              TestDevice.GetDeviceID() + (TestDevice.IsConnected() ? " connected to "+ TestDevice.GetAddress() : " disconnected...") +
-                              "\nReceiving " + TestDevice.PacketsPerSecondReceived().ToString() +
-                              " sensor packets / s\nSending " + TestDevice.PacketsPerSecondSent().ToString() + " sensor packets / s\n\n" + instr;
         }
+        InstructionText = baseInstr + "\n\n" +
+                          TestDevice.GetDeviceID() + (TestDevice.IsConnected() ? " connected to "+ TestDevice.GetAddress() : " disconnected...") +
+                          "\nReceiving " + TestDevice.PacketsPerSecondReceived().ToString() +
+                          " sensor packets / s\nSending " + TestDevice.PacketsPerSecondSent().ToString() + " sensor packets / s\n\n" + instr;
     }
 
     /// <summary> Checks the connections again at a fixed interval. </summary>
