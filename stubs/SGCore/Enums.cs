@@ -33,7 +33,7 @@ namespace SGCore
         FW_DISCONNECTED = 6,    // the device disconnected during the upload
     }
 
-    /// <summary> LastTestState of a BLE connection. The upper names are SC_ConnTroubleshoot's, the lower ones SG_BlePairingLogic's; names of the same state share a value. </summary>
+    /// <summary> LastTestState of a BLE connection. The upper names are SC_ConnTroubleshoot's, the lower ones SC_BlePairingLogic's; names of the same state share a value. </summary>
     public enum ENovaBleState
     {
         SCANNING = 0,

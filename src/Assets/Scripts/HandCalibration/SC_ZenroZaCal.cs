@@ -7,7 +7,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class SC_ZenroZaCal : MonoBehaviour
+public class SC_ZenroZaCal : MonoBehaviour
 {
     //A script that handles hand calibration;
     [Header("Calibration Components")]
