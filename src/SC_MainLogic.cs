@@ -217,8 +217,8 @@ public class SC_MainLogic : MonoBehaviour
                 bool calibrationAvailable = false;
                 this.calibrateBtn.gameObject.SetActive(calibrationAvailable);
 
-                bool canBingBong = true;
-                this.buzzBtn.gameObject.SetActive(canBingBong);
+                bool canBuzz = true;
+                this.buzzBtn.gameObject.SetActive(canBuzz);
 
                 bool canTestConn = SC_TroubleshootVars.TroubleshootingAvailable(device);
                 this.troubleshootBtn.gameObject.SetActive(canTestConn);
@@ -519,9 +519,9 @@ public class SC_MainLogic : MonoBehaviour
         SC_DevicePanel newDPanel = null;
         HandSide side = GetHandSide(newDevice);
 
-        GameObject losColocals = Instantiate(panelTemplate, devicesGroup.transform);
-        losColocals.SetActive(true);
-        newDPanel = losColocals.GetComponent<SC_DevicePanel>();
+        GameObject panelObject = Instantiate(panelTemplate, devicesGroup.transform);
+        panelObject.SetActive(true);
+        newDPanel = panelObject.GetComponent<SC_DevicePanel>();
 
         newDPanel.mainPanel = this;
         newDPanel.gameObject.name = newDevice.GetDeviceID(); //if all else fails, put some "identifiable" information in them.

@@ -397,21 +397,21 @@ public class SC_Nova2_FirmwareUploads : MonoBehaviour
                         float timeElapsed = Time.timeSinceLevelLoad - uploadStartTime;
                         if (timeElapsed > 0.0001f)
                         {
-                            float msPerPercent = percDone / timeElapsed;
+                            float percentPerSecond = percDone / timeElapsed;
                             float percLeft = (100.0f - percDone);
-                            if (msPerPercent > 0.0001f)
+                            if (percentPerSecond > 0.0001f)
                             {
-                                float timeLeft = percLeft / msPerPercent;
+                                float timeLeft = percLeft / percentPerSecond;
                                 lastTimeLestEstimate = timeLeft;
-                                minLastTime = Mathf.Min(minLastTime, lastTimeLestEstimate);
-                                this.TimeLeftText = "Time left (estimation): " + ToTimeLeftString(minLastTime);
+                                minTimeLeftEstimate = Mathf.Min(minTimeLeftEstimate, lastTimeLestEstimate);
+                                this.TimeLeftText = "Time left (estimation): " + ToTimeLeftString(minTimeLeftEstimate);
                             }
                         }
                     }
                     string timePart = "";
                     if (lastTimeLestEstimate > 0)
                     {
-                        timePart += "\nEstimated time left: " + Mathf.RoundToInt(minLastTime).ToString() + " seconds";
+                        timePart += "\nEstimated time left: " + Mathf.RoundToInt(minTimeLeftEstimate).ToString() + " seconds";
                     }
 
                     DebugText = "Uploading firmware to " + uploadTo.GetDeviceID() + "\n: " + percDone.ToString() + timePart;
@@ -642,7 +642,7 @@ public class SC_Nova2_FirmwareUploads : MonoBehaviour
     }
 
     protected string lastAddress = "";
-    protected float minLastTime = float.MaxValue;
+    protected float minTimeLeftEstimate = float.MaxValue;
 
 
     void OnEnable()

@@ -40,24 +40,24 @@ public class SC_AnimatedLoadBar : MonoBehaviour
         else
         {
             theoreticalX = (startingX - commonRectWidth) + (progressValue * (totalRectWidth + commonRectWidth));
-            float recordWidth = commonRectWidth;
-            float recordX = startingX;
+            float crawlerWidth = commonRectWidth;
+            float crawlerX = startingX;
             if(theoreticalX < startingX)
             {//we're left of the crawler range, meaning we're filling it up by activating it incrementally. 
-                recordX = startingX;
-                recordWidth = Mathf.Clamp((theoreticalX - startingX) + commonRectWidth, 0, commonRectWidth);
+                crawlerX = startingX;
+                crawlerWidth = Mathf.Clamp((theoreticalX - startingX) + commonRectWidth, 0, commonRectWidth);
             }
             else
             {//on the bar, nice!
-                recordX = theoreticalX;
+                crawlerX = theoreticalX;
                 float overflowStart = startingX + (totalRectWidth - commonRectWidth);
                 if (theoreticalX>overflowStart)
                 {//about to overflow the bar - so we shrink the width
-                    recordWidth = Mathf.Clamp(commonRectWidth - (theoreticalX - overflowStart), 0, commonRectWidth);
+                    crawlerWidth = Mathf.Clamp(commonRectWidth - (theoreticalX - overflowStart), 0, commonRectWidth);
                 }
             }
-            crawlerRect.sizeDelta = new Vector2(recordWidth, crawlerHeight);
-            crawlerRect.anchoredPosition = new Vector2(recordX, crawlerY);
+            crawlerRect.sizeDelta = new Vector2(crawlerWidth, crawlerHeight);
+            crawlerRect.anchoredPosition = new Vector2(crawlerX, crawlerY);
         }
     }
 

@@ -173,13 +173,13 @@ public class SC_FirmwareUpload : MonoBehaviour
                 string fileName = FilePathText;
                 fileName = fileName.Trim(' ').Trim('\"');
 
-                FirmwareCodes isUploading = SGConnect.OTAFirmwareUpload(uploadTo.GetDeviceIndex(), fileName, 380);
-                DebugText = "Calling upload function: Result = " + (int)isUploading + " : " + isUploading.ToString();
+                FirmwareCodes uploadResult = SGConnect.OTAFirmwareUpload(uploadTo.GetDeviceIndex(), fileName, 380);
+                DebugText = "Calling upload function: Result = " + (int)uploadResult + " : " + uploadResult.ToString();
 
-                if (isUploading != FirmwareCodes.WORKING) {
+                if (uploadResult != FirmwareCodes.WORKING) {
                     GoToState(FWUploadStatus.ErrorOccured); // first, so the texts below say what this call returned
-                    InstructionText = "Error attempting to upload " + fileName + " to " + uploadTo.GetDeviceID() + ":\nError Code " + (int)isUploading + " : " + isUploading.ToString() + "\nPlease exit back to the main menu, and try again...";
-                    DebugText = "Error occured while uploading: Result = " + (int)isUploading + " : " + isUploading.ToString();
+                    InstructionText = "Error attempting to upload " + fileName + " to " + uploadTo.GetDeviceID() + ":\nError Code " + (int)uploadResult + " : " + uploadResult.ToString() + "\nPlease exit back to the main menu, and try again...";
+                    DebugText = "Error occured while uploading: Result = " + (int)uploadResult + " : " + uploadResult.ToString();
                 }
                 else {
                     ProgressBarVisible = true;

@@ -135,8 +135,8 @@ public class SC_SettingsMenu : SC_MovePanel
             List<Dropdown.OptionData> options = new List<Dropdown.OptionData>();
             if(!SC_VersionInfo.SuccesfullOnlineCheck || !SC_VersionInfo.BranchesDownloaded)
             {//1 temporary Branch Name
-                string nameToDisplayA = (currentBranch.Equals("main")) ? "Latest Stable" : currentBranch;
-                options.Add(new Dropdown.OptionData(nameToDisplayA));
+                string nameToDisplay = (currentBranch.Equals("main")) ? "Latest Stable" : currentBranch;
+                options.Add(new Dropdown.OptionData(nameToDisplay));
             }
             else
             {
@@ -204,7 +204,7 @@ public class SC_SettingsMenu : SC_MovePanel
         toggle_SerialConnections.Clicked += Toggle_SerialConnections_Clicked;
 
         toggle_FirmwareBetaProgram.SetValue(SC_IniVars.UseFirmwareBetaReleases, true);
-        toggle_FirmwareBetaProgram.Clicked += Toggle_SerialConnections_Clicked1;
+        toggle_FirmwareBetaProgram.Clicked += Toggle_FirmwareBetaProgram_Clicked;
 
         toggle_ExtendedCalibration.SetValue(SC_IniVars.UseExtendedCalibration, true);
         toggle_ExtendedCalibration.Clicked += Toggle_ExtendedCalibration_Clicked;
@@ -222,7 +222,7 @@ public class SC_SettingsMenu : SC_MovePanel
         SC_IniVars.UseExtendedCalibration = toggle_ExtendedCalibration.Value;
     }
 
-    private void Toggle_SerialConnections_Clicked1(object source, SC_ClickableArea.SC_ClickEvent args)
+    private void Toggle_FirmwareBetaProgram_Clicked(object source, SC_ClickableArea.SC_ClickEvent args)
     {
         //Apply settings to actual menu.
         SC_IniVars.UseFirmwareBetaReleases = toggle_FirmwareBetaProgram.Value;

@@ -30,13 +30,13 @@ public class NovaTS_FFBTest : NovaTS_ValidateStep {
     public override void StartTest(NovaGlove novaGlove, SG.SG_TrackedHand trackedHand)
     {
         base.StartTest(novaGlove, trackedHand);
-        int maxFFBLevel = (int)Finger.Ring;
-        for (int i = maxFFBLevel + 1; i < this.fingerLevels.Length; i++)
+        int lastFFBFinger = (int)Finger.Ring;
+        for (int i = lastFFBFinger + 1; i < this.fingerLevels.Length; i++)
         {
             this.fingerLevels[i].gameObject.SetActive(false);
         }
         string instr = "Your Nova Glove has Force-Feedback actuators on the thumb, index, middle and ring fingers. Use the sliders above to adjust their 'levels'. ";
-        instr += "\nUse " + this.quickToggleKey + " to toggle all on or off, or use the numbers 1-" + (maxFFBLevel+1) + " to toggle individual fingers.";
+        instr += "\nUse " + this.quickToggleKey + " to toggle all on or off, or use the numbers 1-" + (lastFFBFinger+1) + " to toggle individual fingers.";
         this.InstructionText = instr;
         this.SetAllOff();
     }

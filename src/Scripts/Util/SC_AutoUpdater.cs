@@ -19,7 +19,7 @@ public class SC_AutoUpdater : MonoBehaviour
 
     string targetSenseComVersion = string.Empty;
 
-    int sensecomLaunchID = -1;
+    int senseComParentPID = -1;
 
     string updateDirectory = string.Empty;
 
@@ -387,7 +387,7 @@ public class SC_AutoUpdater : MonoBehaviour
         }
 
         // Touch-up the .VERSION_INFO txt file
-        TouchUpVersionInfoIle(oldDirectory, releaseTag, operation, "main");
+        TouchUpVersionInfoFile(oldDirectory, releaseTag, operation, "main");
         yield return FinishUpdate(oldDirectory);
 
     }
@@ -441,7 +441,7 @@ public class SC_AutoUpdater : MonoBehaviour
         }
 
         // Touch-up the .VERSION_INFO txt file
-        TouchUpVersionInfoIle(oldDirectory, releaseTag, operation, "main");
+        TouchUpVersionInfoFile(oldDirectory, releaseTag, operation, "main");
         yield return FinishUpdate(oldDirectory);
     }
     /// <summary>Subroutine that completelty downloads and extracts a SenseCom download</summary>
@@ -610,7 +610,7 @@ public class SC_AutoUpdater : MonoBehaviour
     }
 
 
-    private static void TouchUpVersionInfoIle(string sensecomDirectory, string releaseTag, UpdateOperation operation, string branch)
+    private static void TouchUpVersionInfoFile(string sensecomDirectory, string releaseTag, UpdateOperation operation, string branch)
     {
         switch (operation)
         {
@@ -679,7 +679,7 @@ public class SC_AutoUpdater : MonoBehaviour
         operation = (UpdateOperation)operationID;
         targetSenseComVersion = tag;
         updateDirectory = path;
-        sensecomLaunchID = parentPID;
+        senseComParentPID = parentPID;
         updateFromBranch = branch;
     }
 
@@ -705,12 +705,12 @@ public class SC_AutoUpdater : MonoBehaviour
     IEnumerator WaitForSenseComShutDown()
     {
         // Check if this app was started by another app (by passing the parentPID argument). If so, we need to await its shutdown before we start deleting the original files.
-        if (sensecomLaunchID > -1)
+        if (senseComParentPID > -1)
         {
             Process parent = null;
             try
             {
-                parent = Process.GetProcessById(sensecomLaunchID);
+                parent = Process.GetProcessById(senseComParentPID);
             }
             catch
             {

@@ -300,8 +300,8 @@ public class SC_ConnTroubleshoot : MonoBehaviour
             report += states[i].Address;
             if (states[i].ConnectionType == SGDevice.ConnectionType.BLE_Nova)
             {
-                ENovaBleState cS = (ENovaBleState)states[i].LastTestState;
-                report += ":\t" + GetBleMessage(cS);
+                ENovaBleState bleState = (ENovaBleState)states[i].LastTestState;
+                report += ":\t" + GetBleMessage(bleState);
             }
             else
             {

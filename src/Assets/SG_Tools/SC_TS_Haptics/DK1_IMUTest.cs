@@ -110,23 +110,23 @@ public class DK1_IMUTest : SC_TroubleShootStep
 			calibratedIMU.rotation = lastCalibrated.ToUnityQuaternion();
 			
 			
-			Vect3D oldVect = lastIMU.ToEuler();
-			Vect3D CalibratedVect = lastCalibrated.ToEuler();
+			Vect3D imuEuler = lastIMU.ToEuler();
+			Vect3D calibratedEuler = lastCalibrated.ToEuler();
 			
 			
 			string lastIMUString = "IMU Output (x, y, z, w):\n" +
 			                       Math.Round(lastIMU.x, 3)+ "\t" + Math.Round(lastIMU.y, 3) + "\t" + Math.Round(lastIMU.z, 3) + "\t" + Math.Round(lastIMU.w, 3);
 
 			lastIMUString += "\nEuler Notation (degrees):\n" +
-			                 oldVect.x.DegString() + "\t" + oldVect.y.DegString() + "\t" + oldVect.z.DegString();
+			                 imuEuler.x.DegString() + "\t" + imuEuler.y.DegString() + "\t" + imuEuler.z.DegString();
 			
 			
 			lastIMUString += "\n\n";
 			
 			lastIMUString += "Calibrated Euler Angles:\n" +
-			                 CalibratedVect.x.DegString() + "\t" +
-			                 CalibratedVect.y.DegString() + "\t" +
-			                 CalibratedVect.z.DegString();
+			                 calibratedEuler.x.DegString() + "\t" +
+			                 calibratedEuler.y.DegString() + "\t" +
+			                 calibratedEuler.z.DegString();
 			SensorText = lastIMUString;
 		}
 	}

@@ -330,10 +330,10 @@ public class SC_ZenroZaCal : MonoBehaviour
         {
             if (RequiresPinch && RequiresPinch)
             {
-                int psInt = (int)pinchTo;
-                if (glovePose.JointPositions[0].Length > 0 && glovePose.JointPositions[psInt].Length > 0)
+                int pinchFinger = (int)pinchTo;
+                if (glovePose.JointPositions[0].Length > 0 && glovePose.JointPositions[pinchFinger].Length > 0)
                 {
-                    lastPinchDist = (glovePose.JointPositions[psInt][glovePose.JointPositions[psInt].Length - 1] - glovePose.JointPositions[0][glovePose.JointPositions[0].Length - 1]).Magnitude();
+                    lastPinchDist = (glovePose.JointPositions[pinchFinger][glovePose.JointPositions[pinchFinger].Length - 1] - glovePose.JointPositions[0][glovePose.JointPositions[0].Length - 1]).Magnitude();
                     return (lastPinchDist <= pinchDistance); //You need to exceed it
                 }
             }

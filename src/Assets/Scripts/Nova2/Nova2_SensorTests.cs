@@ -108,8 +108,8 @@ public class Nova2_SensorTests : Nova2_TroubleshootingStep
                 int maxValue = Mathf.RoundToInt(this.sensorNormalizer.GetMaxValue(i));
                 if (minValue != maxValue)
                 {
-                    float abdValue = SG_Util.Map(normalizedValues[i], sensorNormalizer.GetMinValue(i), sensorNormalizer.GetMaxValue(i), 0, 1);
-                    sensorSliders[i].UpdateSlider(abdValue, 0f, 1, Mathf.RoundToInt(normalizedValues[i]).ToString());
+                    float sliderValue = SG_Util.Map(normalizedValues[i], sensorNormalizer.GetMinValue(i), sensorNormalizer.GetMaxValue(i), 0, 1);
+                    sensorSliders[i].UpdateSlider(sliderValue, 0f, 1, Mathf.RoundToInt(normalizedValues[i]).ToString());
                     sensorSliders[i].ShowCheckMark = sensorNormalizer.MovedEnough(i);
                 }
             }

@@ -249,20 +249,20 @@ public class SC_VersionInfo : MonoBehaviour
     public static bool HasUpdateFunctionality(string tag)
     {
         if (tag.Length == 0) { return false; }
-        string[] dots = (tag.StartsWith("v") ? tag.Substring(1) : string.Copy(tag)).Split('.');
+        string[] versionParts = (tag.StartsWith("v") ? tag.Substring(1) : string.Copy(tag)).Split('.');
         
-        if (dots.Length >= 1)
+        if (versionParts.Length >= 1)
         {
-            int firstInt = SGCore.Util.StrStuff.ToInt(dots[0], -1);
-            if (firstInt > 1) 
+            int majorVersion = SGCore.Util.StrStuff.ToInt(versionParts[0], -1);
+            if (majorVersion > 1) 
             {
                 return true; 
             }
-            else if (firstInt == 1)
+            else if (majorVersion == 1)
             {
-                if (dots.Length > 1)
+                if (versionParts.Length > 1)
                 {
-                    return SGCore.Util.StrStuff.ToInt(dots[1], 0) >= 9; //majorVersionCheck  1.9.x.x
+                    return SGCore.Util.StrStuff.ToInt(versionParts[1], 0) >= 9; //majorVersionCheck  1.9.x.x
                 }
             }
         }

@@ -43,9 +43,9 @@ public class SC_ConnectionSetup : MonoBehaviour
                 SGCore.SGConnect.SetSerialConnectionsEnabled(SC_IniVars.SerialConnectionsEnabled);
 
                 List<SG.Util.PairedDeviceInfo> pairedNova = SG.Util.SG_PairingList.GetDevices("Nova 2", "BLE", System.StringComparison.InvariantCultureIgnoreCase);
-                foreach(SG.Util.PairedDeviceInfo d0 in pairedNova)
+                foreach(SG.Util.PairedDeviceInfo pairedDevice in pairedNova)
                 {
-                    SGCore.SGConnect.RegisterNova2BLEConnection(d0.Localname);
+                    SGCore.SGConnect.RegisterNova2BLEConnection(pairedDevice.Localname);
                 }
 
                 SGCore.Diagnostics.Debugger.SetConnectionLibCollection(true);
@@ -87,7 +87,7 @@ public class SC_ConnectionSetup : MonoBehaviour
 
     //Scene Shutdown Procedure
     public static int initCode = -1;
-    private static bool oddQuit = true;
+    private static bool firstQuit = true;
 
     public static int disposeCode = -1;
     private static bool initUpdates = true;
@@ -97,12 +97,12 @@ public class SC_ConnectionSetup : MonoBehaviour
     public static string ListPorts()
     {
         string str = "";
-        string[] sts; bool hasPorts = ISGConnect.GetPortInfo(true, out sts);
+        string[] ports; bool hasPorts = ISGConnect.GetPortInfo(true, out ports);
         if (hasPorts)
         {
-            for (int i=0; i < sts.Length; i++)
+            for (int i=0; i < ports.Length; i++)
             {
-                str += sts[i] + "\r\n";
+                str += ports[i] + "\r\n";
             }
         }
         return str;
@@ -215,12 +215,12 @@ public class SC_ConnectionSetup : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        if (oddQuit)
+        if (firstQuit)
         {
             Debug.Log("First time quitting. show something, then quit after one frame");
             SC_Logging.Log("Quitting next frame");
             Application.CancelQuit();
-            oddQuit = false;
+            firstQuit = false;
             if (shutdownOverlay)
                 shutdownOverlay.SetActive(true);
             StartCoroutine(QuitNextFrame());
