@@ -212,8 +212,6 @@ public class SC_MainLogic : MonoBehaviour
             SGDevice device;
             if (fromPanel.GetLinkedDevice(out device))
             {
-                SGCore.DeviceType devType = device.GetDeviceType();
-
                 bool calibrationAvailable = false;
                 this.calibrateBtn.gameObject.SetActive(calibrationAvailable);
 
@@ -224,8 +222,6 @@ public class SC_MainLogic : MonoBehaviour
                 this.troubleshootBtn.gameObject.SetActive(canTestConn);
 
                 lastSelectedPanel = fromPanel;
-                RectTransform parentRect = fromPanel.PanelTransform;
-                Rect parentScreenRect = RectTransformToScreenSpace(parentRect);
 
                 Vector2 pos = fromPanel.CenterPosition() + rightClickOffset;
                 SetRightClickMenu(active, pos.x, pos.y);
@@ -250,12 +246,9 @@ public class SC_MainLogic : MonoBehaviour
                 {
                     if(tooltipText != null)
                     {
-                        string message = "";
-                        message = "A firmware update is available! Access it via the 'Details' page by right-clicking this icon.";
-                        tooltipText.text = message;
+                        tooltipText.text = "A firmware update is available! Access it via the 'Details' page by right-clicking this icon.";
                     }
 
-                    Rect panelScreenRect = RectTransformToScreenSpace(fromPanel.PanelTransform);
                     float x = fromPanel.PanelTransform.anchoredPosition.x, y = fromPanel.PanelTransform.anchoredPosition.y;
                     SetTooltip(active, x, y + 20);
                 }
@@ -517,7 +510,6 @@ public class SC_MainLogic : MonoBehaviour
     public void AddNewDevice(SGDevice newDevice)
     {
         SC_DevicePanel newDPanel = null;
-        HandSide side = GetHandSide(newDevice);
 
         GameObject panelObject = Instantiate(panelTemplate, devicesGroup.transform);
         panelObject.SetActive(true);

@@ -597,7 +597,7 @@ public class SC_Nova2_FirmwareUploads : MonoBehaviour
             }
             else
             {
-                if (uploadType == default(Nova2_FirmwareBinaries.UploadType))
+                if (uploadType == Nova2_FirmwareBinaries.UploadType.Unknown)
                 {
                     // automatically assume this is a BTS, meaning it isn't estbalished yet.
                     this.uploadType = Nova2_FirmwareBinaries.UploadType.BTS_BTS;

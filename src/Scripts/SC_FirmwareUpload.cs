@@ -117,7 +117,7 @@ public class SC_FirmwareUpload : MonoBehaviour
                 progressPercentage.text = "";
                 return;
             }
-            float fl = Mathf.Clamp01((float)value / 100.0f);
+            float fl = Mathf.Clamp01(value / 100.0f);
             progressbar.SetControlValue(fl);
             progressPercentage.text = value.ToString() + "%";
         }
@@ -253,8 +253,8 @@ public class SC_FirmwareUpload : MonoBehaviour
                         float secondsPassed = (Time.timeSinceLevelLoad - uploadStartTime);
                         if (secondsPassed > 0.0001f) {
 
-                            float percentPerSecond = (float)progr / secondsPassed;
-                            float percentLeft = 100 - (float)progr;
+                            float percentPerSecond = progr / secondsPassed;
+                            float percentLeft = 100 - progr;
                             if (percentPerSecond > 0.0001f) {
                                 float secondsLeft = percentLeft / percentPerSecond;
                                 lastTimeLestEstimate = secondsLeft;

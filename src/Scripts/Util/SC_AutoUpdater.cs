@@ -563,13 +563,12 @@ public class SC_AutoUpdater : MonoBehaviour
         Log("Re-Launch SenseCom Executable (and quit myself in X seconds....");
 
 
-        string exeName = sensecomDir;
-        exeName = Path.Combine(sensecomDir, "SenseCom.exe");
+        string exePath = Path.Combine(sensecomDir, "SenseCom.exe");
 
-        if (!LaunchExecutable(exeName))
+        if (!LaunchExecutable(exePath))
         {
-            Log("Could not launch " + exeName + ". Please close this executable, and try to manually launch SenseCom. If that fails, please try a manual download fromo github.com/Gartatix/SenseCom");
-            InstructionsText = "Could not launch " + exeName + ". Please close this executable, and try to manually launch SenseCom. If that fails, please try a manual download fromo github.com/Gartatix/SenseCom";
+            Log("Could not launch " + exePath + ". Please close this executable, and try to manually launch SenseCom. If that fails, please try a manual download fromo github.com/Gartatix/SenseCom");
+            InstructionsText = "Could not launch " + exePath + ". Please close this executable, and try to manually launch SenseCom. If that fails, please try a manual download fromo github.com/Gartatix/SenseCom";
             yield break;
         }
 
@@ -616,7 +615,7 @@ public class SC_AutoUpdater : MonoBehaviour
         {
             case UpdateOperation.Default:
                 SenseComVersionInfo versionInfo = new SenseComVersionInfo(releaseTag, "main");
-                SG.Util.FileIO.SaveTxtFile(sensecomDirectory, "versionInfo.txt", new string[1] { versionInfo.ToJSONString(true) });
+                SG.Util.FileIO.SaveTxtFile(sensecomDirectory, SC_VersionInfo.versionFileName, new string[1] { versionInfo.ToJSONString(true) });
                 break;
 
             case UpdateOperation.UpdateFromBranch:

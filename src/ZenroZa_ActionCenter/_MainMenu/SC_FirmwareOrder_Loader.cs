@@ -145,7 +145,7 @@ public class SC_FirmwareOrder_Device
 
 
 /// <summary>
-/// Used to keep track of the next Recommended Firmware Updates on any given A-side of the firmware plane..
+/// Used to keep track of the next Recommended Firmware Updates on any given hardware version.
 /// </summary>
 [System.Serializable]
 public class SC_FirmwareOrder_HardwareVersion

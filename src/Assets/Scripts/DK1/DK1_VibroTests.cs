@@ -131,8 +131,7 @@ public class DK1_VibroTests : DK1_TroubleShootStep_v2
         {
             for (int k = 0; k < this.fingerButtons.Length && k < 9; k++)
             {
-                int kp = (49 + k); //digits of 1,2,3,4,5 with 0 being a thing -> 48 + k
-                if (Input.GetKeyDown((KeyCode)kp))
+                if (Input.GetKeyDown(KeyCode.Alpha1 + k))
                 {
                     this.TestFingerVibration(k);
                 }

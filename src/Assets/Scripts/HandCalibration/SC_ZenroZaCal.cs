@@ -328,7 +328,7 @@ public class SC_ZenroZaCal : MonoBehaviour
 
         public bool CheckPinch(SG_GlovePose glovePose)
         {
-            if (RequiresPinch && RequiresPinch)
+            if (RequiresPinch)
             {
                 int pinchFinger = (int)pinchTo;
                 if (glovePose.JointPositions[0].Length > 0 && glovePose.JointPositions[pinchFinger].Length > 0)
@@ -406,7 +406,7 @@ public class SC_ZenroZaCal : MonoBehaviour
         public void ResetCalibration()
         {
             currentPose = 0;
-            poses = new CalibrationPose[6];
+            poses = new CalibrationPose[(int)SGCalPoses.All];
 
             float flexMin = -20f * (float)Math.PI / 180f;
             float flexMax = 20f * (float)Math.PI / 180f;

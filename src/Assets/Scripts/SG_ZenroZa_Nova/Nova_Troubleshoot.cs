@@ -241,7 +241,7 @@ public class Nova_Troubleshoot : MonoBehaviour {
         //Set our starting step back to the beginning, just in case.
         currentStep = NovaTS_Step.AwaitingInstr;
 
-        modules = new NovaTS_ValidateStep[8];
+        modules = new NovaTS_ValidateStep[(int)NovaTS_Step.All];
         modules[(int)NovaTS_Step.AwaitingInstr] = this.connectionInstr;
         modules[(int)NovaTS_Step.InitialInstr] = this.initialInstr;
         modules[(int)NovaTS_Step.SensorData] = this.sensorModule;

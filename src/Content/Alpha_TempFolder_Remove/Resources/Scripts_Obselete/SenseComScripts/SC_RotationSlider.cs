@@ -14,7 +14,7 @@ public class SC_RotationSlider : MonoBehaviour
 
     public MoveAxis rotationAxis = MoveAxis.Y;
 
-    private void SliderValueChanged(System.Single newValue)
+    private void SliderValueChanged(float newValue)
     {
         UpdateRotation(newValue);
     }
@@ -23,8 +23,7 @@ public class SC_RotationSlider : MonoBehaviour
 
     public void UpdateRotation(float value)
     {
-        Quaternion fin = Quaternion.AngleAxis(360 * value, SG_Util.GetAxis(rotationAxis)) * startQuat;
-        objectToRotate.localRotation = fin;
+        objectToRotate.localRotation = Quaternion.AngleAxis(360 * value, SG_Util.GetAxis(rotationAxis)) * startQuat;
     }
 
     // Start is called before the first frame update

@@ -249,7 +249,7 @@ public class SC_VersionInfo : MonoBehaviour
     public static bool HasUpdateFunctionality(string tag)
     {
         if (tag.Length == 0) { return false; }
-        string[] versionParts = (tag.StartsWith("v") ? tag.Substring(1) : string.Copy(tag)).Split('.');
+        string[] versionParts = (tag.StartsWith("v") ? tag.Substring(1) : tag).Split('.');
         
         if (versionParts.Length >= 1)
         {

@@ -80,7 +80,7 @@ public class SC_DetailsMenu : MonoBehaviour
 
     public bool ShowingPanel(SC_DevicePanel panel)
     {
-        return gameObject.activeSelf && lastPanel!= null && panel != null && (object)panel == (object) lastPanel;
+        return gameObject.activeSelf && lastPanel!= null && panel != null && panel == lastPanel;
     }
 
 
@@ -124,7 +124,7 @@ public class SC_DetailsMenu : MonoBehaviour
 
 
 
-        //6. Generate Details
+        // Generate Details
         string str = "";
         for (int i = 0; i < deviceDetails.Count; i++)
         {
